@@ -15,7 +15,7 @@ public class OriginalPackageSceneHandler : MonoBehaviour, IHandlerBase, IGameSce
 	/// Rows built ahead in Awake; more are added when there are more packages.
 	/// </summary>
 	public int preparePackageCount = 14;
-	private List<Package> originalPackages = new List<Package>();
+	private List<PackageRow> originalPackages = new List<PackageRow>();
 
 	void Awake()
 	{
@@ -104,7 +104,7 @@ public class OriginalPackageSceneHandler : MonoBehaviour, IHandlerBase, IGameSce
 		Scene.SetBlur(Scene.SceneCamera, enable, new Color(0f, 0f, 0f, 0.75f));
 	}
 
-	public void OnClick_package(Package package)
+	public void OnClick_package(PackageRow package)
 	{
 		Sound.Play("sfx3-btn-next", 1f, 1f, false);
 		DataContainer<Data.Root>.Data.currentPackage = package.data;
@@ -115,7 +115,7 @@ public class OriginalPackageSceneHandler : MonoBehaviour, IHandlerBase, IGameSce
 	{
 		for (int i = 0; i < count; i++)
 		{
-			Package p = (Instantiate(packageMold) as GameObject).GetComponent<Package>();
+			PackageRow p = (Instantiate(packageMold) as GameObject).GetComponent<PackageRow>();
 			p.transform.parent = contentParent.transform;
 			originalPackages.Add(p);
 		}

@@ -19,7 +19,7 @@ public class PackageSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
     /// Reusable row objects. The pool grows but never shrinks, and rows beyond the current package
     /// count are deactivated instead of destroyed.
     /// </summary>
-    private List<Package> unlockedPackages = new List<Package>();
+    private List<PackageRow> unlockedPackages = new List<PackageRow>();
     public int prepareUnlockedPackageCount = 7;
 
     public TextMesh star;
@@ -128,7 +128,7 @@ public class PackageSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
         Scene.SetBlur(Scene.SceneCamera, enable, new Color(0.0f, 0.0f, 0.0f, 0.75f));
     }
 
-    void OnClick_package(Package package)
+    void OnClick_package(PackageRow package)
     {
         Sound.Play("sfx3-btn-next");
         DataContainer<Root>.Data.currentPackage = package.data as Data.Package;
@@ -254,7 +254,7 @@ public class PackageSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 
         for (int i = 0; i < this.purchasedPackages.Count; i++)
         {
-            Package package = this.unlockedPackages[i + freePackages.Count];
+            PackageRow package = this.unlockedPackages[i + freePackages.Count];
             if (!package.gameObject.activeSelf)
                 continue;
 
@@ -326,7 +326,7 @@ public class PackageSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
     {
         for (int i = 0; i < count; i++)
         {
-            Package package = (UnityEngine.Object.Instantiate(this.packageMold) as GameObject).GetComponent<Package>();
+            PackageRow package = (UnityEngine.Object.Instantiate(this.packageMold) as GameObject).GetComponent<PackageRow>();
             package.transform.parent = this.contentParent.transform;
 
             this.unlockedPackages.Add(package);

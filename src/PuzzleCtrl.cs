@@ -443,7 +443,7 @@ public class PuzzleCtrl : MonoBehaviour
                 }
 
                 if (cell != startCell
-                 && cell.type == Cell.Type.Normal)
+                 && cell.type == Cell.eType.NORMAL)
                 {
                     return false;
                 }

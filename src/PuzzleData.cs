@@ -70,7 +70,7 @@ public class PuzzleData
 			return Trim(index, startHole);
 		}
 
-		public bool Trim(int index, FlowHole startHole)
+		public bool Trim(int index, FlowHole startHole = null)
 		{
 			if (Count <= 0)
 			{
@@ -261,7 +261,7 @@ public class PuzzleData
 			}
 		}
 
-		public void InvalidatePath(bool show, int index = 0)
+		public void InvalidatePath(bool show = true, int index = 0)
 		{
 			if (null == startCell || null == startCell.flowHole)
 			{
@@ -305,7 +305,7 @@ public class PuzzleData
 		/// Redraws every other path that crosses this one, once each, starting from the earliest
 		/// cut index found for that path.
 		/// </summary>
-		public void InvalidateRelativePath(bool show, int index = 0)
+		public void InvalidateRelativePath(bool show = true, int index = 0)
 		{
 			pathIndexMap.Clear();
 

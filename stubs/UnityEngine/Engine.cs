@@ -127,9 +127,6 @@ namespace UnityEngine
             if (root.isAsset || !root.activeInHierarchy) return;
             foreach (GameObject d in ActiveSubtree(root).ToList())
                 foreach (MonoBehaviour mb in d.components.OfType<MonoBehaviour>().ToList())
-                    if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
-            foreach (GameObject d in ActiveSubtree(root).ToList())
-                foreach (MonoBehaviour mb in d.components.OfType<MonoBehaviour>().ToList())
                     Wake(mb);
         }
 
@@ -377,7 +374,7 @@ namespace UnityEngine
             try { c = g.AddComponent(type); Fill(c); }
             finally { building--; }
             if (!g.isAsset && g.activeInHierarchy)
-                foreach (MonoBehaviour mb in c.gameObject.GetComponentsInChildren<MonoBehaviour>()) Wake(mb);
+                foreach (MonoBehaviour mb in c.gameObject.GetComponentsInChildren<MonoBehaviour>()) if (!mb.awoken) Wake(mb);
             return c;
         }
 

@@ -6,7 +6,7 @@ using Data;
 /// <summary>
 /// One package row: name, description, clear count, gauge, and lock, complete or new icons.
 /// </summary>
-public class Package : MonoBehaviour
+public class PackageRow : MonoBehaviour
 {
 	private GameObject parent;
 

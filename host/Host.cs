@@ -1,0 +1,130 @@
+// The host: it plays Unity's part and no more. It sets up the engine stand-in, loads the first
+// scene, steps frames, delivers typed input (taps, drags on the board, the back key, waiting) and
+// tells what the screen shows.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public static class Host
+{
+    const float Frame = 1f / 60f;
+
+    /// <summary>Starts the game on the data folder: Loading, then Play with the Director, then the intro.</summary>
+    public static void Start(string dataPath)
+    {
+        Engine.Reset();
+        Application.persistentDataPath = dataPath;
+        PlayerPrefs.Reload();
+        if (!Engine.GameAssemblies.Contains(typeof(Director).Assembly)) Engine.GameAssemblies.Add(typeof(Director).Assembly);
+        Engine.SceneBuilder = name => Engine.Placeholder(name, name == "Play" ? typeof(Director) : Engine.FindGameType(name + "Handler"));
+        Board.Register();
+        Engine.LoadSceneNow("Loading");
+        Engine.Wait(1f, Frame);
+    }
+
+    /// <summary>Carries out one typed command and tells what the screen then shows.</summary>
+    public static string Do(string line)
+    {
+        string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        string said = null;
+        if (words.Length == 0) return Show();
+        switch (words[0])
+        {
+            case "tap":
+                said = words.Length < 2 ? "tap METHOD [OBJECT]" : Tap(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null);
+                break;
+            case "drag":
+                said = Drag(words.Skip(1).Select(ParseCell).ToArray());
+                break;
+            case "back":
+                Input.keysUp.Add(KeyCode.Escape);
+                break;
+            case "wait":
+                Engine.Wait(words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, Frame);
+                break;
+            case "screen":
+                break;
+            default:
+                said = "commands: tap METHOD [OBJECT], drag X,Y X,Y ..., back, wait [SECONDS], screen";
+                break;
+        }
+        Engine.Wait(1f, Frame);
+        return (said == null ? "" : said + "\n") + Show();
+    }
+
+    static Point ParseCell(string word)
+    {
+        string[] xy = word.Split(',');
+        return new Point(int.Parse(xy[0]), int.Parse(xy[1]));
+    }
+
+    /// <summary>The screens that take input, top first: the top popup alone, else the overlays and the scene.</summary>
+    static List<GameObject> InputScreens()
+    {
+        List<GameObject> popups = Scene.Popups;
+        if (popups.Count > 0) return new List<GameObject> { popups[popups.Count - 1] };
+        var screens = new List<GameObject>(Scene.Overlays);
+        if (Scene.CurrentScene() != null) screens.Add(Scene.CurrentScene());
+        return screens;
+    }
+
+    static bool Answers(GameObject g, string method) =>
+        g.GetComponents<MonoBehaviour>().Any(mb => mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Any(m => m.Name == method && m.GetParameters().Length <= 1));
+
+    static GameObject FindIn(GameObject root, string name) =>
+        root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+
+    /// <summary>A tap on a button: the message its tk2dUIItem sends, to the object's own script
+    /// when it answers, else to the handler of its screen, with the button as the argument.</summary>
+    static string Tap(string method, string objectName)
+    {
+        if (Scene.IsLocked) return "(the screen is locked)";
+        foreach (GameObject screen in InputScreens())
+        {
+            GameObject target = objectName == null ? null : FindIn(screen, objectName);
+            if (objectName != null && target == null) continue;
+            tk2dUIItem item = target == null ? null : target.GetComponent<tk2dUIItem>();
+            GameObject receiver = target != null && Answers(target, method) ? target : screen;
+            if (!Answers(receiver, method)) continue;
+            receiver.SendMessage(method, item, SendMessageOptions.DontRequireReceiver);
+            return null;
+        }
+        return "(nothing on the screen answers " + method + (objectName == null ? "" : " on " + objectName) + ")";
+    }
+
+    static string Drag(Point[] cells)
+    {
+        PuzzleCtrl ctrl = InputScreens().Select(s => s.GetComponentInChildren<PuzzleCtrl>()).FirstOrDefault(c => c != null);
+        if (ctrl == null || cells.Length == 0) return "(no board to drag on)";
+        Board.Drag(ctrl, cells);
+        return null;
+    }
+
+    /// <summary>What the screen shows: for the scene, each overlay and each popup, the texts of its
+    /// active text meshes.</summary>
+    public static string Show()
+    {
+        var sb = new StringBuilder();
+        var screens = new List<GameObject>();
+        if (Scene.CurrentScene() != null) screens.Add(Scene.CurrentScene());
+        screens.AddRange(Scene.Overlays);
+        screens.AddRange(Scene.Popups);
+        foreach (GameObject screen in screens)
+        {
+            sb.Append("[").Append(screen.name).Append("]\n");
+            foreach (Transform t in screen.GetComponentsInChildren<Transform>())
+            {
+                string text = t.GetComponent<TextMesh>()?.text ?? t.GetComponent<tk2dTextMesh>()?.text;
+                if (!string.IsNullOrEmpty(text) && (t.GetComponent<Renderer>()?.enabled ?? true))
+                    sb.Append("  ").Append(t.name).Append(": ").Append(text.Replace("\n", " / ")).Append("\n");
+            }
+        }
+        if (Scene.IsLocked) sb.Append("(locked").Append(Scene.LockMessage == null ? "" : ": " + Scene.LockMessage).Append(")\n");
+        return sb.ToString();
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+
+namespace PriveLio {
+	//
+	// The game's framework start-up and helpers.
+	//
+	public static partial class Platform {
+		public const string SettingsFile	= "settings";		// Resources/settings.json
+		public const string CatalogueFile	= "items";			// Resources/items.json
+
+		// Reads the app settings and the item catalogue, then sets and loads the player's wallet.
+		public static void Init() {
+			Context.BMPlatform	= PlatformContext.Load(SettingsFile);
+			Context.UncleBill	= UncleBillContext.Load(CatalogueFile, Context.BMPlatform.storeType);
+			Wallet.current		= new WalletInstance(Context.UncleBill);
+			Wallet.current.Load();
+		}
+
+		// Calls callback when there is one; what it throws is logged, not passed on.
+		public static void SafeCallback(Action callback) {
+			if(callback == null) {
+				return;
+			}
+			try {
+				callback();
+			}
+			catch(Exception e) {
+				Debug.LogException(e);
+			}
+		}
+	}
+}
