@@ -76,8 +76,18 @@ public static class Host
         g.GetComponents<MonoBehaviour>().Any(mb => mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .Any(m => m.Name == method && m.GetParameters().Length <= 1));
 
-    static GameObject FindIn(GameObject root, string name) =>
-        root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+    /// <summary>An active object by name ("name#2" for the second of that name), or by a path
+    /// from a named object ("btnHint/Wrap").</summary>
+    static GameObject FindIn(GameObject root, string path)
+    {
+        string[] parts = path.Split('/');
+        string[] first = parts[0].Split('#');
+        int nth = first.Length > 1 ? int.Parse(first[1]) : 1;
+        Transform found = root.GetComponentsInChildren<Transform>().Where(t => t.name == first[0]).Skip(nth - 1).FirstOrDefault();
+        foreach (string part in parts.Skip(1))
+            found = found?.Cast<Transform>().FirstOrDefault(c => c.name == part && c.gameObject.activeInHierarchy);
+        return found?.gameObject;
+    }
 
     /// <summary>A tap on a button: the message its tk2dUIItem sends, to the object's own script
     /// when it answers, else to the handler of its screen, with the button as the argument.</summary>

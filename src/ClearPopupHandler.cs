@@ -1,5 +1,5 @@
 using System;
-using PriveLio.Context;
+using static PriveLio.Context;
 using PriveLio.Store;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
@@ -144,7 +144,7 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
         isPossibleAd = false;
         if (Director.isApplyAd)
         {
-            if (!UncleBill.IsRich)
+            if (!PriveLio.Store.UncleBill.IsRich)
             {
                 isPossibleAd = BADManager.IsPossibleToShowAd("YTIME");
             }

@@ -53,7 +53,7 @@ public class Director : UnityEngine.MonoBehaviour
         Scene.ChangeTo("IntroScene");
 
         // The sfx option is a switch, so the listener volume is only ever 0 or 1.
-        float sfx = Data.DataContainer<Data.Root>.Data.options.record.sfx ? 1 : 0;
+        float sfx = DataContainer<Data.Root>.Data.options.record.sfx ? 1 : 0;
         UnityEngine.AudioListener.volume = sfx;
 
         ShowBanner();

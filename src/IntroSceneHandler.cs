@@ -4,9 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Holoville.HOTween;
 using PriveLio;
-using PriveLio.Context;
+using static PriveLio.Context;
 using PriveLio.Diagnostics;
-using PriveLio.Data;
 
 using PriveLio.Store;
 

@@ -48,7 +48,7 @@ public class PackageRow : MonoBehaviour
 	{
 	}
 
-	public void SetData(Data.Package _data, bool isNew)
+	public void SetData(Data.Package _data, bool isNew = false)
 	{
 		Debugger.Assert(_data != null);
 		data = _data;

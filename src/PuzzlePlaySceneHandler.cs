@@ -261,7 +261,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		}
 		else
 		{
-			if(PackageHelper.currentMode == PackageMode.CLASSIC)
+			if(PackageHelper.currentMode == PUZZLE_MODE.CLASSIC)
 			{
 				return;
 			}

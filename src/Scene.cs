@@ -270,10 +270,10 @@ public static class Scene
 	#endregion overlays
 
 	/// <summary>
-	/// Calls the method on the showing screen whose root carries a T: popups first, then overlays,
-	/// then the scene.
+	/// Calls the method on the showing screen that holds a T: popups first, then overlays, then the
+	/// scene.
 	/// </summary>
-	public static void SendMessage<T>(string methodName, object param = null) where T : Component
+	public static void SendMessage<T>(string methodName, object param = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver) where T : Component
 	{
 		var roots = new List<GameObject>(Popups);
 		roots.Reverse();
@@ -287,7 +287,7 @@ public static class Scene
 			T target = root.GetComponentInChildren<T>();
 			if (target != null)
 			{
-				target.SendMessage(methodName, param, SendMessageOptions.DontRequireReceiver);
+				target.SendMessage(methodName, param, options);
 				return;
 			}
 		}

@@ -44,7 +44,11 @@ public class tk2dBaseSprite : MonoBehaviour
 
 public class tk2dSprite : tk2dBaseSprite { }
 
-public class tk2dSlicedSprite : tk2dBaseSprite { }
+public class tk2dSlicedSprite : tk2dBaseSprite
+{
+    /// <summary>The sliced sprite's size in pixels.</summary>
+    public Vector2 dimensions = new Vector2(50, 50);
+}
 
 [RequireComponent(typeof(MeshRenderer))]
 public class tk2dTextMesh : MonoBehaviour

@@ -16,6 +16,9 @@ public class tk2dUIItem : MonoBehaviour
 
     public bool isHoverEnabled;
 
+    /// <summary>Fits a default collider to the sprite; the collider here keeps the size it was given.</summary>
+    public void UpdateDefaultColliderSize() { }
+
     public tk2dUITouch Touch { get; private set; }
 
     bool pressed;
