@@ -15,7 +15,7 @@ public class AchievementReporter
     /// Skips empty IDs and counts below the threshold. isForced re-sends achievements already
     /// recorded as done.
     /// </summary>
-    public static void ReportProgressGlobal(PackageAchievement achievement, int countClear, int countPerfect, bool isForced)
+    public static void ReportProgressGlobal(PackageAchievement achievement, int countClear, int countPerfect, bool isForced = false)
     {
         if (achievement.clear != null && achievement.clear != string.Empty && achievement.count <= countClear)
             if (isForced || !achievement.record.isClear)
@@ -51,7 +51,7 @@ public class AchievementReporter
             }
     }
 
-    public static void ReportProgressPackage(Data.Package package, bool isForced)
+    public static void ReportProgressPackage(Data.Package package, bool isForced = false)
     {
         if (package.clear != null && package.clear != string.Empty && package.levelTables.IsClear())
             if (isForced || !package.record.isClear)

@@ -24,6 +24,8 @@ public class PlatformContext
     public LocalizedName appName;
     public string        appDisplayName;
     public StoreType     storeType;
+    public string        bundleIdentifier;
+    public string        localeID;
 
     public static PlatformContext Load(string path)
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using PriveLio;
-using PriveLio.Context;
+using static PriveLio.Context;
 using Data;
 
 using Playtomic;
