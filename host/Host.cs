@@ -49,7 +49,7 @@ public static class Host
             case "screen":
                 break;
             default:
-                said = "commands: tap METHOD [OBJECT], drag X,Y X,Y ..., back, wait [SECONDS], screen";
+                said = "commands: tap METHOD [OBJECT NAME, PATH OR SHOWN TEXT], drag X,Y X,Y ..., back, wait [SECONDS], screen";
                 break;
         }
         Engine.Wait(1f, Frame);
@@ -89,6 +89,20 @@ public static class Host
         return found?.gameObject;
     }
 
+    /// <summary>The button that shows the text: the nearest object up from the text that answers
+    /// the method or is a button.</summary>
+    static GameObject FindByText(GameObject root, string text, string method)
+    {
+        foreach (Transform t in root.GetComponentsInChildren<Transform>())
+            if (Text(t) == text)
+                for (Transform a = t; a != null; a = a.parent)
+                    if (Answers(a.gameObject, method) || a.GetComponents<tk2dUIItem>().Length > 0) return a.gameObject;
+        return null;
+    }
+
+    static string Text(Transform t) =>
+        t.GetComponents<TextMesh>().FirstOrDefault()?.text ?? t.GetComponents<tk2dTextMesh>().FirstOrDefault()?.text;
+
     /// <summary>A tap on a button: the message its tk2dUIItem sends, to the object's own script
     /// when it answers, else to the handler of its screen, with the button as the argument.</summary>
     static string Tap(string method, string objectName)
@@ -96,7 +110,7 @@ public static class Host
         if (Scene.IsLocked) return "(the screen is locked)";
         foreach (GameObject screen in InputScreens())
         {
-            GameObject target = objectName == null ? null : FindIn(screen, objectName);
+            GameObject target = objectName == null ? null : FindIn(screen, objectName) ?? FindByText(screen, objectName, method);
             if (objectName != null && target == null) continue;
             tk2dUIItem item = target == null ? null : target.GetComponent<tk2dUIItem>();
             GameObject receiver = target != null && Answers(target, method) ? target : screen;
@@ -111,7 +125,15 @@ public static class Host
     {
         PuzzleCtrl ctrl = InputScreens().Select(s => s.GetComponentInChildren<PuzzleCtrl>()).FirstOrDefault(c => c != null);
         if (ctrl == null || cells.Length == 0) return "(no board to drag on)";
-        Board.Drag(ctrl, cells);
+        var path = new List<Point> { cells[0] };
+        foreach (Point to in cells.Skip(1))
+        {
+            // The finger passes every cell on the way: along the row first, then the column.
+            Point at = path[path.Count - 1];
+            while (at.x != to.x) { at = new Point(at.x + Math.Sign(to.x - at.x), at.y); path.Add(at); }
+            while (at.y != to.y) { at = new Point(at.x, at.y + Math.Sign(to.y - at.y)); path.Add(at); }
+        }
+        Board.Drag(ctrl, path.ToArray());
         return null;
     }
 
@@ -129,8 +151,8 @@ public static class Host
             sb.Append("[").Append(screen.name).Append("]\n");
             foreach (Transform t in screen.GetComponentsInChildren<Transform>())
             {
-                string text = t.GetComponent<TextMesh>()?.text ?? t.GetComponent<tk2dTextMesh>()?.text;
-                if (!string.IsNullOrEmpty(text) && (t.GetComponent<Renderer>()?.enabled ?? true))
+                string text = Text(t);
+                if (!string.IsNullOrEmpty(text) && (t.GetComponents<Renderer>().FirstOrDefault()?.enabled ?? true))
                     sb.Append("  ").Append(t.name).Append(": ").Append(text.Replace("\n", " / ")).Append("\n");
             }
         }

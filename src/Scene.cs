@@ -32,7 +32,7 @@ public static class Scene
 	static Camera popupCamera;
 
 	/// <summary>
-	/// Holds the two cameras and watches the escape key; made on first use and kept across loads.
+	/// Holds the two 2D Toolkit cameras and watches the escape key; made on first use and kept across loads.
 	/// </summary>
 	class Manager : MonoBehaviour
 	{
@@ -65,10 +65,10 @@ public static class Scene
 		lockCount = 0;
 		manager = new GameObject("Scene", typeof(Manager));
 		UnityEngine.Object.DontDestroyOnLoad(manager);
-		sceneCamera = new GameObject("SceneCamera", typeof(Camera)).GetComponent<Camera>();
+		sceneCamera = new GameObject("SceneCamera", typeof(Camera), typeof(tk2dCamera)).GetComponent<Camera>();
 		sceneCamera.tag = "MainCamera";
 		sceneCamera.transform.parent = manager.transform;
-		popupCamera = new GameObject("PopupCamera", typeof(Camera)).GetComponent<Camera>();
+		popupCamera = new GameObject("PopupCamera", typeof(Camera), typeof(tk2dCamera)).GetComponent<Camera>();
 		popupCamera.transform.parent = manager.transform;
 	}
 

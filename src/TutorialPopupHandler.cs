@@ -46,9 +46,9 @@ public class TutorialPopupHandler : MonoBehaviour, IScrollPage, IScrollLevel, IH
 	{
         Messenger<bool>.Broadcast("REQUEST_BLUR", true);
 
-        // param must not be null. An int opens one given page (0 to 4), with the page icons hidden
-        // and the collider off so the user cannot swipe away.
-        if (param.GetType() == typeof(int))
+        // An int opens one given page (0 to 4), with the page icons hidden and the collider off so
+        // the user cannot swipe away; null opens the intro pages.
+        if (param is int)
         {
             scrollPage.PageCount = 5;
             scrollPage.ChangePage(System.Convert.ToInt32(param), false, 0.5f);

@@ -17,6 +17,13 @@ namespace PriveLio {
 			Wallet.current.Load();
 		}
 
+		// Where the player left the app last (an ad click, a page opened); kept for when the app comes back.
+		public static string RecoverPoint { get; private set; }
+
+		public static void SetRecoverPoint(string point) {
+			RecoverPoint = point;
+		}
+
 		// Calls callback when there is one; what it throws is logged, not passed on.
 		public static void SafeCallback(Action callback) {
 			if(callback == null) {

@@ -394,7 +394,9 @@ namespace UnityEngine
         static bool IsGameType(Type t) => GameAssemblies.Contains(t.Assembly);
 
         /// <summary>Fills the empty serialized fields of a game script, breadth first, so a field of
-        /// a game script's type takes the one already in the screen.</summary>
+        /// a game script's type takes the one already in the screen. Each blank part (or each
+        /// array of them) sits in a blank group of its own under the owner, as parts of a screen
+        /// sit in groups that the scripts show, hide and move.</summary>
         static void Fill(Component c)
         {
             var queue = new Queue<(object target, GameObject owner, int depth)>();
@@ -414,7 +416,8 @@ namespace UnityEngine
                         if ((v == null || ((Array)v).Length == 0) && Blankable(et))
                         {
                             Array a = Array.CreateInstance(et, 3);
-                            for (int i = 0; i < 3; i++) a.SetValue(Blank(et, owner, f.Name + i, queue, depth, false), i);
+                            GameObject group = MakeBlankChild(owner.transform, f.Name + "Group");
+                            for (int i = 0; i < 3; i++) a.SetValue(Blank(et, group, f.Name + i, queue, depth, false), i);
                             f.SetValue(target, a);
                         }
                         continue;
@@ -444,7 +447,7 @@ namespace UnityEngine
                 queue.Enqueue((n, owner, depth + 1));
                 return n;
             }
-            GameObject g = MakeBlankChild(owner.transform, name);
+            GameObject g = MakeBlankChild((single ? MakeBlankChild(owner.transform, name + "Group") : owner).transform, name);
             if (t == typeof(GameObject)) return g;
             if (t == typeof(Transform)) return g.transform;
             Component c = g.AddComponent(t);
