@@ -16,7 +16,9 @@ public static class Host
     /// <summary>Starts the game on the data folder: Loading, then Play with the Director, then the intro.</summary>
     public static void Start(string dataPath)
     {
+        PriveLio.Wallet.current = null;
         Engine.Reset();
+        FreshStatics();
         Application.persistentDataPath = dataPath;
         PlayerPrefs.Reload();
         if (!Engine.GameAssemblies.Contains(typeof(Director).Assembly)) Engine.GameAssemblies.Add(typeof(Director).Assembly);
@@ -24,6 +26,13 @@ public static class Host
         Board.Register();
         Engine.LoadSceneNow("Loading");
         Engine.Wait(1f, Frame);
+    }
+
+    /// <summary>A start is a new process: PackageHelper, which sets itself up once a process, is
+    /// set up again.</summary>
+    static void FreshStatics()
+    {
+        typeof(PackageHelper).GetField("initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
     }
 
     /// <summary>Carries out one typed command and tells what the screen then shows.</summary>

@@ -21,6 +21,7 @@ public static class Scene
 
 	static GameObject sceneRoot;
 	static string sceneName = string.Empty;
+	static object sceneParam = null;
 	static readonly Dictionary<string, GameObject> scenes = new Dictionary<string, GameObject>();
 	static readonly Stack<KeyValuePair<string, object>> history = new Stack<KeyValuePair<string, object>>();
 	static readonly List<Popup> popups = new List<Popup>();
@@ -62,6 +63,7 @@ public static class Scene
 		blurs.Clear();
 		sceneRoot = null;
 		sceneName = string.Empty;
+		sceneParam = null;
 		lockCount = 0;
 		manager = new GameObject("Scene", typeof(Manager));
 		UnityEngine.Object.DontDestroyOnLoad(manager);
@@ -115,7 +117,7 @@ public static class Scene
 		Init();
 		if (sceneRoot != null)
 		{
-			history.Push(new KeyValuePair<string, object>(sceneName, null));
+			history.Push(new KeyValuePair<string, object>(sceneName, sceneParam));
 		}
 		Enter(name, param);
 	}
@@ -126,7 +128,8 @@ public static class Scene
 	}
 
 	/// <summary>
-	/// Returns to the scene before the current one; with no history nothing happens.
+	/// Returns to the scene before the current one, entered with param, or without one with what
+	/// it was entered with before; with no history nothing happens.
 	/// </summary>
 	public static void Back(object param)
 	{
@@ -134,7 +137,8 @@ public static class Scene
 		{
 			return;
 		}
-		Enter(history.Pop().Key, param);
+		KeyValuePair<string, object> previous = history.Pop();
+		Enter(previous.Key, param ?? previous.Value);
 	}
 
 	public static void ClearHistory()
@@ -157,6 +161,7 @@ public static class Scene
 		}
 		sceneRoot = root;
 		sceneName = name;
+		sceneParam = param;
 		root.SetActive(true);
 		Handler<IHandlerBase>(root)?.DoDataExchange();
 		Handler<IGameScene>(root)?.OnEnterScene(param);

@@ -1,0 +1,197 @@
+// The main path through the screens, as the host plays it: start, packages, levels, play, clear,
+// undo, hint, the fill alert, unlocking the hidden mode, tutorials and the back key.
+using System;
+using System.IO;
+using System.Linq;
+using Data;
+using PriveLio;
+using UnityEngine;
+using Xunit;
+
+[Collection("Game")]
+public class SceneTests : IDisposable
+{
+	readonly string folder = Path.Combine(Path.GetTempPath(), "drawline-scenes-" + Guid.NewGuid().ToString("N"));
+	readonly Action<string> sink = Debug.Sink;
+
+	public SceneTests()
+	{
+		Debug.Sink = line => { };
+		Host.Start(folder);
+	}
+
+	public void Dispose()
+	{
+		Debug.Sink = sink;
+		if (Directory.Exists(folder))
+		{
+			Directory.Delete(folder, true);
+		}
+	}
+
+	static Package Starter => DataContainer.Data.packageTables.packages[0];
+
+	/// <summary>From the intro to the first level of Starter, with the first-launch tutorial closed.</summary>
+	static string PlayFirstLevel()
+	{
+		Host.Do("tap OnClick_turns playAllModes0");
+		Host.Do("tap OnClick_Self Starter");
+		Host.Do("tap OnClickLevel 1");
+		Assert.Equal("TutorialPopup", Scene.Popups.Single().name);
+		return Host.Do("tap OnClickClose");
+	}
+
+	static string Solve(Level level)
+	{
+		string screen = null;
+		foreach (byte[] flow in level.flows)
+		{
+			screen = Host.Do("drag " + string.Join(" ", level.DeCompress(flow).Select(p => p.x + "," + p.y)));
+		}
+		return screen;
+	}
+
+	[Fact]
+	public void StartShowsTheIntroAndASecondStartKeepsTheRecords()
+	{
+		Assert.Equal("IntroScene", Scene.CurrentSceneName());
+		Assert.Contains("mode: Classic", Host.Show());
+		Assert.Equal(3, Wallet.GetItemCount("Hint"));
+		Starter.record.page = 1;
+		Starter.SaveContext();
+
+		Host.Start(folder);
+		Assert.Equal("NEW", PlayerPrefs.GetString("DataSet"));
+		Assert.Equal(1, Starter.record.page);
+		Assert.Equal("IntroScene", Scene.CurrentSceneName());
+	}
+
+	[Fact]
+	public void PackagesListTheFreeOnesAndALockedOneNamesTheOneBefore()
+	{
+		string screen = Host.Do("tap OnClick_turns playAllModes0");
+		Assert.Equal("PackageScene", Scene.CurrentSceneName());
+		Assert.Contains("packageName: Starter", screen);
+		Assert.Contains("packageName: Regular", screen);
+		Assert.Contains("star: 0", screen);
+
+		screen = Host.Do("tap OnClick_Self Regular");
+		Assert.Contains("message: Beat Starter to play this pack.", screen);
+		Assert.Equal("PackageScene", Scene.CurrentSceneName());
+	}
+
+	[Fact]
+	public void LevelsShowThePageTitleStarsAndOnlyTheFirstOpen()
+	{
+		Host.Do("tap OnClick_turns playAllModes0");
+		string screen = Host.Do("tap OnClick_Self Starter");
+		Assert.Equal("LevelScene", Scene.CurrentSceneName());
+		Assert.Contains("title: 5x5", screen);
+		Assert.Contains("star: <color=#fbad25ff>0</color>/15", screen);
+		Assert.Contains("number: 1", screen);
+		Assert.DoesNotContain("number: 2", screen);
+	}
+
+	[Fact]
+	public void SolvingALevelSavesTheBestUnlocksTheNextAndShowsTheClearPopup()
+	{
+		string screen = PlayFirstLevel();
+		Assert.Contains("level: 1", screen);
+		Assert.Contains("moveOrFlowCount: 0/5", screen);
+
+		screen = Solve(DataContainer.Data.currentLevel);
+		Assert.Contains("[ClearPopup]", screen);
+		Assert.Contains("clearTitle: Perfect!", screen);
+		Assert.Equal(5, Starter.levelTables.levels[0].record.best);
+		Assert.False(Starter.levelTables.levels[1].record.locked);
+		Assert.Equal(3, DataContainer.Data.GetTotalStars());
+
+		screen = Host.Do("tap OnClickNextLevel");
+		Assert.Empty(Scene.Popups);
+		Assert.Contains("level: 2", screen);
+	}
+
+	[Fact]
+	public void UndoHintAndTheLevelButtons()
+	{
+		PlayFirstLevel();
+		Assert.Contains("coverOrClearCount: 28", Host.Do("drag 1,4 2,4 2,1 3,1 3,2"));
+		Assert.Contains("coverOrClearCount: 24", Host.Do("drag 1,1 2,1"));
+		Assert.Contains("coverOrClearCount: 28", Host.Do("tap OnClickUndo"));
+
+		string screen = Host.Do("tap OnBtnUseHint btnHint/Wrap");
+		Assert.Equal(2, Wallet.GetItemCount("Hint"));
+		Assert.Contains("moveOrFlowCount: 3/5", screen);
+		screen = Host.Do("tap OnClickReloadLevel");
+		Assert.Contains("moveOrFlowCount: 0/5", screen);
+
+		Wallet.Use("Hint", 2, "test");
+		Host.Do("tap OnBtnUseHint btnHint/Wrap");
+		Assert.Equal("StorePopup", Scene.Popups.Single().name);
+		Scene.ClosePopup();
+
+		Solve(DataContainer.Data.currentLevel);
+		Host.Do("tap OnClickClose");
+		Assert.Equal("LevelScene", Scene.CurrentSceneName());
+		Host.Do("tap OnClickLevel 1");
+		Assert.Contains("level: 2", Host.Do("tap OnClickNextLevel"));
+		Assert.Contains("level: 1", Host.Do("tap OnClickPrevLevel"));
+	}
+
+	[Fact]
+	public void PairsJoinedWithCellsEmptyShowTheFillAlertWhoseHintSpendsAHint()
+	{
+		PlayFirstLevel();
+		foreach (string drag in new[] { "1,4 2,4 2,2 3,2", "4,0 4,3 3,3", "1,1 1,2", "3,0 0,0", "0,4 0,3 1,3" })
+		{
+			Host.Do("drag " + drag);
+		}
+		Assert.Equal("FillAlertPopup", Scene.Popups.Single().name);
+		Assert.Equal(0, Starter.levelTables.levels[0].record.best);
+
+		Host.Do("tap OnClickHint");
+		Assert.Equal(2, Wallet.GetItemCount("Hint"));
+	}
+
+	[Fact]
+	public void ClearingEveryFreePackageOpensTheHiddenModeAndTheIntroGetsTwoPages()
+	{
+		foreach (Package package in DataContainer.Data.packageTables.packages.Take(2))
+		{
+			foreach (Level level in package.levelTables.levels)
+			{
+				level.record.locked = false;
+				level.record.best = package == Starter && level.num == 4 ? 0 : level.flows.Length;
+				level.SaveContext();
+			}
+			package.SyncStatistics();
+		}
+		PlayFirstLevel();
+		Host.Do("back");
+		Host.Do("tap OnClickLevel 5");
+		Solve(DataContainer.Data.currentLevel);
+		string screen = Host.Do("tap OnClickNextLevel");
+		Assert.Equal("UnlockModePopup", Scene.Popups.Single().name);
+
+		Host.Do("tap OnClickOK");
+		Assert.True(DataContainer.Data.options.record.isOpenHiddenMode);
+		Assert.Equal("IntroScene", Scene.CurrentSceneName());
+		Assert.Equal(2, Scene.CurrentScene().GetComponent<IntroSceneHandler>().scrollPage.PageCount);
+	}
+
+	[Fact]
+	public void TheBackKeyOpensTheExitPopupOnTheIntroAndGoesBackElsewhere()
+	{
+		Host.Do("back");
+		Assert.Equal("ExitPopup", Scene.Popups.Single().name);
+		Host.Do("tap OnClickCancel");
+		Assert.Empty(Scene.Popups);
+
+		Host.Do("tap OnClick_turns playAllModes0");
+		Host.Do("tap OnClick_Self Starter");
+		Host.Do("back");
+		Assert.Equal("PackageScene", Scene.CurrentSceneName());
+		Host.Do("back");
+		Assert.Equal("IntroScene", Scene.CurrentSceneName());
+	}
+}
