@@ -26,6 +26,7 @@ public class PlatformContext
     public StoreType     storeType;
     public string        bundleIdentifier;
     public string        localeID;
+    public string        companyName;
 
     public static PlatformContext Load(string path)
     {

@@ -9,9 +9,11 @@ namespace PriveLio {
 		public const string SettingsFile	= "settings";		// Resources/settings.json
 		public const string CatalogueFile	= "items";			// Resources/items.json
 
-		// Reads the app settings and the item catalogue, then sets and loads the player's wallet.
+		// Reads the app settings (the company name among them, as Unity's player settings give it)
+		// and the item catalogue, then sets and loads the player's wallet.
 		public static void Init() {
 			Context.BMPlatform	= PlatformContext.Load(SettingsFile);
+			Application.companyName	= Context.BMPlatform.companyName;
 			Context.UncleBill	= UncleBillContext.Load(CatalogueFile, Context.BMPlatform.storeType);
 			Wallet.current		= new WalletInstance(Context.UncleBill);
 			Wallet.current.Load();
