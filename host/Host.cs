@@ -71,19 +71,27 @@ public static class Host
         return new Point(int.Parse(xy[0]), int.Parse(xy[1]));
     }
 
-    /// <summary>The screens that take input, top first: the top popup alone, else the overlays and the scene.</summary>
+    /// <summary>The screens that take input, top first: what is shown over the screens (such as
+    /// the consent pages, which lock them), then the top popup alone, else the overlays and the
+    /// scene; nothing of these while the screens are locked.</summary>
     static List<GameObject> InputScreens()
     {
         List<GameObject> popups = Scene.Popups;
-        if (popups.Count > 0) return new List<GameObject> { popups[popups.Count - 1] };
-        var screens = new List<GameObject>(Scene.Overlays);
-        if (Scene.CurrentScene() != null) screens.Add(Scene.CurrentScene());
+        var screens = new List<GameObject>(popups.Count > 0 ? new[] { popups[popups.Count - 1] } : Scene.Overlays);
+        if (popups.Count == 0 && Scene.CurrentScene() != null) screens.Add(Scene.CurrentScene());
+        if (Scene.IsLocked) screens.Clear();
+        var shown = new HashSet<GameObject>(Scene.Popups.Concat(Scene.Overlays)) { Scene.CurrentScene() };
+        screens.InsertRange(0, UnityEngine.Object.FindObjectsOfType<Transform>()
+            .Where(t => t.parent == null && !shown.Contains(t.gameObject) && t.GetComponentsInChildren<MonoBehaviour>().Any(mb => mb.GetType().Assembly == typeof(Director).Assembly))
+            .Select(t => t.gameObject));
         return screens;
     }
 
-    static bool Answers(GameObject g, string method) =>
-        g.GetComponents<MonoBehaviour>().Any(mb => mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .Any(m => m.Name == method && m.GetParameters().Length <= 1));
+    static MethodInfo Method(GameObject g, string method) =>
+        g.GetComponents<MonoBehaviour>().SelectMany(mb => mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            .FirstOrDefault(m => m.Name == method && m.GetParameters().Length <= 1);
+
+    static bool Answers(GameObject g, string method) => Method(g, method) != null;
 
     /// <summary>An active object by name ("name#2" for the second of that name), or by a path
     /// from a named object ("btnHint/Wrap").</summary>
@@ -110,24 +118,31 @@ public static class Host
     }
 
     static string Text(Transform t) =>
-        t.GetComponents<TextMesh>().FirstOrDefault()?.text ?? t.GetComponents<tk2dTextMesh>().FirstOrDefault()?.text;
+        t.GetComponents<TextMesh>().FirstOrDefault()?.text ?? t.GetComponents<tk2dTextMesh>().FirstOrDefault()?.text
+        ?? t.GetComponents<UnityEngine.UI.Text>().FirstOrDefault()?.text;
 
-    /// <summary>A tap on a button: the message its tk2dUIItem sends, to the object's own script
-    /// when it answers, else to the handler of its screen, with the button as the argument.</summary>
+    /// <summary>A tap on a button: the message it sends, to its own script when that answers,
+    /// else to the screen's handler or the script in the screen that answers, with the button's
+    /// part the method takes (its tk2dUIItem, its Toggle, switched as a tap switches it).</summary>
     static string Tap(string method, string objectName)
     {
-        if (Scene.IsLocked) return "(the screen is locked)";
         foreach (GameObject screen in InputScreens())
         {
             GameObject target = objectName == null ? null : FindIn(screen, objectName) ?? FindByText(screen, objectName, method);
             if (objectName != null && target == null) continue;
-            tk2dUIItem item = target == null ? null : target.GetComponent<tk2dUIItem>();
-            GameObject receiver = target != null && Answers(target, method) ? target : screen;
-            if (!Answers(receiver, method)) continue;
-            receiver.SendMessage(method, item, SendMessageOptions.DontRequireReceiver);
+            GameObject receiver = target != null && Answers(target, method) ? target
+                : screen.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => Answers(g, method));
+            if (receiver == null) continue;
+            Type part = Method(receiver, method).GetParameters().Select(p => p.ParameterType).FirstOrDefault();
+            object arg = null;
+            if (part == typeof(GameObject)) arg = target;
+            else if (part != null && typeof(Component).IsAssignableFrom(part))
+                arg = target != null ? target.GetComponent(part) : receiver.GetComponentsInChildren<Component>().FirstOrDefault(part.IsInstanceOfType);
+            if (arg is UnityEngine.UI.Toggle toggle) toggle.isOn = !toggle.isOn;
+            receiver.SendMessage(method, arg, SendMessageOptions.DontRequireReceiver);
             return null;
         }
-        return "(nothing on the screen answers " + method + (objectName == null ? "" : " on " + objectName) + ")";
+        return Scene.IsLocked ? "(the screen is locked)" : "(nothing on the screen answers " + method + (objectName == null ? "" : " on " + objectName) + ")";
     }
 
     static string Drag(Point[] cells)
@@ -155,6 +170,7 @@ public static class Host
         if (Scene.CurrentScene() != null) screens.Add(Scene.CurrentScene());
         screens.AddRange(Scene.Overlays);
         screens.AddRange(Scene.Popups);
+        screens.AddRange(InputScreens().Where(g => !screens.Contains(g) && g.GetComponentsInChildren<Transform>().Any(t => !string.IsNullOrEmpty(Text(t)))));
         foreach (GameObject screen in screens)
         {
             sb.Append("[").Append(screen.name).Append("]\n");
