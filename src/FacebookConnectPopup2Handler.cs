@@ -1,7 +1,6 @@
 using UnityEngine;
 using PriveLio;
-using PriveLio.Context;
-using FacebookSyncData;
+using static PriveLio.Context;
 
 /// <summary>
 /// Dialog for the four Facebook connect and log-out steps. The param given to OnEnterPopup must be

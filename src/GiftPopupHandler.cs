@@ -1,6 +1,6 @@
 using UnityEngine;
 using PriveLio;
-using PriveLio.Context;
+using static PriveLio.Context;
 using PriveLio.Store;
 
 public class GiftPopupHandler : MonoBehaviour ,IHandlerBase ,IPopupWnd {
@@ -41,7 +41,7 @@ public class GiftPopupHandler : MonoBehaviour ,IHandlerBase ,IPopupWnd {
 				return;
 		}
 
-		ShopItem itemInfo = UncleBill.GetShopItemByID (plan.items [0].item);
+		ShopItem itemInfo = Context.UncleBill.GetShopItemByID (plan.items [0].item);
 
 		price.text = string.Format ("{0}", itemInfo.price);
 		count.text = string.Format ("{0}", itemInfo.rewards [0].count);

@@ -131,7 +131,7 @@ public class SubPackagePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
                 FacebookSync.SyncPurchasedInfo((sync) => {
                     if (sync) FacebookSync.SavePurchasedInfo();
                 });
-                if (Store.UncleBill.IsRich) {
+                if (PriveLio.Store.UncleBill.IsRich) {
                     Context.BADManager.DestroyAdManager();
                 }
             }
