@@ -19,9 +19,6 @@ public class ScreenTests : IDisposable
     /// <summary>Starts on the test's data folder; an old install has options but no data set.</summary>
     string Start(string prefs = null)
     {
-        Wallet.current = null;
-        // A start is a new process, where PackageHelper sets itself up again.
-        typeof(PackageHelper).GetField("initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         if (prefs != null)
         {
             Directory.CreateDirectory(folder);
@@ -223,9 +220,9 @@ public class ScreenTests : IDisposable
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Step(FacebookConnectState.LOGIN_STEP1);
         Assert.Equal(false, result); // the SDK refuses
-        // The user accepts the SDK's login: the test signs in as the SDK answers.
+        // The user accepts the SDK's login.
         string user = "user-" + Guid.NewGuid().ToString("N");
-        Debug.Sink = line => { if (line.Contains("FacebookSync LogIn")) FB.SignInForTest(user); };
+        FB.SignInAtNextLoginForTest(user);
         Step(FacebookConnectState.LOGIN_STEP1);
         Assert.Equal(true, result);
         Assert.True(FacebookSync.IsLogin());

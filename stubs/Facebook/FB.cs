@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK (FB, FBResult): the called members only. A sign-in service that
 // cannot be reached here: Login never signs anyone in and answers with an error. Only a test's
-// own call to FB.SignInForTest signs a user in.
+// own call signs a user in: FB.SignInForTest at once, or FB.SignInAtNextLoginForTest at the next
+// Login, as if the user accepted it.
 using System;
 
 public class FBResult
@@ -31,16 +32,29 @@ public static class FB
             onInitComplete();
     }
 
-    /// <summary>No sign-in can happen here: the callback gets an error and the state stays as it is.</summary>
+    static string nextLogin;
+
+    /// <summary>No sign-in can happen here: the callback gets an error and the state stays as it
+    /// is, unless a test has said who signs in at this login.</summary>
     public static void Login(string scope, Action<FBResult> callback)
     {
+        string id = nextLogin;
+        nextLogin = null;
+        if (id != null)
+            userId = id;
         if (callback != null)
-            callback(new FBResult { Error = "Facebook is not available", Text = string.Empty });
+            callback(id != null ? new FBResult { Text = "{}" } : new FBResult { Error = "Facebook is not available", Text = string.Empty });
     }
 
     public static void Logout()
     {
         userId = "";
+    }
+
+    /// <summary>For tests only: the next Login signs the given user in.</summary>
+    public static void SignInAtNextLoginForTest(string id)
+    {
+        nextLogin = id;
     }
 
     /// <summary>For tests only: signs the given user in.</summary>
