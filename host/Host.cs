@@ -24,6 +24,7 @@ public static class Host
         if (!Engine.GameAssemblies.Contains(typeof(Director).Assembly)) Engine.GameAssemblies.Add(typeof(Director).Assembly);
         Engine.SceneBuilder = name => Engine.Placeholder(name, name == "Play" ? typeof(Director) : Engine.FindGameType(name + "Handler"));
         Board.Register();
+        Screens.Register();
         Engine.LoadSceneNow("Loading");
         Engine.Wait(1f, Frame);
     }
@@ -49,6 +50,9 @@ public static class Host
             case "drag":
                 said = Drag(words.Skip(1).Select(ParseCell).ToArray());
                 break;
+            case "mouse":
+                said = Mouse(words.Skip(1).Select(ParseScreen).ToArray());
+                break;
             case "back":
                 Input.keysUp.Add(KeyCode.Escape);
                 break;
@@ -58,7 +62,7 @@ public static class Host
             case "screen":
                 break;
             default:
-                said = "commands: tap METHOD [OBJECT NAME, PATH OR SHOWN TEXT], drag X,Y X,Y ..., back, wait [SECONDS], screen";
+                said = "commands: tap METHOD [OBJECT NAME, PATH OR SHOWN TEXT], drag X,Y X,Y ..., mouse X,Y X,Y ..., back, wait [SECONDS], screen";
                 break;
         }
         Engine.Wait(1f, Frame);
@@ -69,6 +73,30 @@ public static class Host
     {
         string[] xy = word.Split(',');
         return new Point(int.Parse(xy[0]), int.Parse(xy[1]));
+    }
+
+    static Vector3 ParseScreen(string word)
+    {
+        string[] xy = word.Split(',');
+        return new Vector3(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture), 0);
+    }
+
+    /// <summary>The mouse (what scripts read through Input) pressed at the first screen point,
+    /// moved through the others, a frame each, and released at the last.</summary>
+    static string Mouse(Vector3[] points)
+    {
+        if (points.Length == 0) return "mouse X,Y [X,Y ...] (screen pixels)";
+        for (int i = 0; i < points.Length; i++)
+        {
+            Input.mousePosition = points[i];
+            Input.mouseDown[0] = i == 0;
+            Input.mouseHeld[0] = true;
+            Engine.Step(Frame);
+        }
+        Input.mouseHeld[0] = false;
+        Input.mouseUp[0] = true;
+        Engine.Step(Frame);
+        return null;
     }
 
     /// <summary>The screens that take input, top first: the top popup alone, else the overlays and the scene.</summary>
@@ -84,6 +112,10 @@ public static class Host
     static bool Answers(GameObject g, string method) =>
         g.GetComponents<MonoBehaviour>().Any(mb => mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .Any(m => m.Name == method && m.GetParameters().Length <= 1));
+
+    static bool Takes(GameObject g, string method, Type type) =>
+        g.GetComponents<MonoBehaviour>().Any(mb => mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Any(m => m.Name == method && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == type));
 
     /// <summary>An active object by name ("name#2" for the second of that name), or by a path
     /// from a named object ("btnHint/Wrap").</summary>
@@ -124,7 +156,9 @@ public static class Host
             tk2dUIItem item = target == null ? null : target.GetComponent<tk2dUIItem>();
             GameObject receiver = target != null && Answers(target, method) ? target : screen;
             if (!Answers(receiver, method)) continue;
-            receiver.SendMessage(method, item, SendMessageOptions.DontRequireReceiver);
+            // A button of tk2d's older kind sends its GameObject to a method that takes one.
+            object value = Takes(receiver, method, typeof(GameObject)) ? (object)(target ?? receiver) : item;
+            receiver.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
             return null;
         }
         return "(nothing on the screen answers " + method + (objectName == null ? "" : " on " + objectName) + ")";

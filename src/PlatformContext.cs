@@ -27,6 +27,7 @@ public class PlatformContext
     public string        bundleIdentifier;
     public string        localeID;
     public string        companyName;
+    public string        storeURL;      // the app's store page, opened to write a review
 
     public static PlatformContext Load(string path)
     {
