@@ -108,6 +108,11 @@ public class SettingPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 		{
 			if(close is bool && (bool)close)
 			{
+				// A connect ends its sync with the loading lock still on; the second step lifts it.
+				if(Scene.IsLocked)
+				{
+					Scene.Unlock();
+				}
 				Scene.ShowPopup("FacebookConnectPopup", step2, delegate(object closeStep2)
 				{
 					Refresh();
