@@ -26,7 +26,6 @@ public static class Scene
 	static readonly Stack<KeyValuePair<string, object>> history = new Stack<KeyValuePair<string, object>>();
 	static readonly List<Popup> popups = new List<Popup>();
 	static readonly Dictionary<string, GameObject> overlays = new Dictionary<string, GameObject>();
-	static readonly Dictionary<Camera, Color> blurs = new Dictionary<Camera, Color>();
 	static int lockCount = 0;
 	static GameObject manager;
 	static Camera sceneCamera;
@@ -60,7 +59,6 @@ public static class Scene
 		overlays.Clear();
 		popups.Clear();
 		history.Clear();
-		blurs.Clear();
 		sceneRoot = null;
 		sceneName = string.Empty;
 		sceneParam = null;
@@ -320,19 +318,7 @@ public static class Scene
 	/// </summary>
 	public static void SetBlur(Camera cam, bool enable, Color color)
 	{
-		if (enable)
-		{
-			blurs[cam] = color;
-		}
-		else
-		{
-			blurs.Remove(cam);
-		}
-	}
-
-	public static bool IsBlurred(Camera cam)
-	{
-		return blurs.ContainsKey(cam);
+		cam.backgroundColor = enable ? color : Color.clear;
 	}
 
 	#region lock
