@@ -10,10 +10,8 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class MissingScreenTests : IDisposable
+public class MissingScreenTests : HostTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "drawline-missing-" + Guid.NewGuid().ToString("N"));
-	readonly Action<string> sink = Debug.Sink;
 	readonly List<string> log = new List<string>();
 
 	public MissingScreenTests()
@@ -22,25 +20,7 @@ public class MissingScreenTests : IDisposable
 		Host.Start(folder);
 	}
 
-	public void Dispose()
-	{
-		Debug.Sink = sink;
-		if (Directory.Exists(folder))
-		{
-			Directory.Delete(folder, true);
-		}
-	}
-
 	static Options.Record Options => DataContainer.Data.options.record;
-
-	/// <summary>From the intro to Starter's first level, its first-launch tutorial closed.</summary>
-	static string PlayFirstLevel()
-	{
-		Host.Do("tap OnClick_turns playAllModes0");
-		Host.Do("tap OnClick_Self Starter");
-		Host.Do("tap OnClickLevel 1");
-		return Host.Do("tap OnClickClose");
-	}
 
 	/// <summary>Solves the level on show in its fewest moves (three stars); asNum stands the level
 	/// in for that one (the shipped packages are shorter than where the review prompt starts).
@@ -48,10 +28,7 @@ public class MissingScreenTests : IDisposable
 	static string SolveAndClose(int asNum = -1)
 	{
 		Level level = DataContainer.Data.currentLevel;
-		foreach (byte[] flow in level.flows)
-		{
-			Host.Do("drag " + string.Join(" ", level.DeCompress(flow).Select(p => p.x + "," + p.y)));
-		}
+		Solve(level);
 		int num = level.num;
 		level.num = asNum < 0 ? num : asNum;
 		string screen = Host.Do("tap OnClickClose");

@@ -1,7 +1,5 @@
 // The main path through the screens, as the host plays it: start, packages, levels, play, clear,
 // undo, hint, the fill alert, unlocking the hidden mode, tutorials and the back key.
-using System;
-using System.IO;
 using System.Linq;
 using Data;
 using PriveLio;
@@ -9,47 +7,15 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class SceneTests : IDisposable
+public class SceneTests : HostTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "drawline-scenes-" + Guid.NewGuid().ToString("N"));
-	readonly Action<string> sink = Debug.Sink;
-
 	public SceneTests()
 	{
 		Debug.Sink = line => { };
 		Host.Start(folder);
 	}
 
-	public void Dispose()
-	{
-		Debug.Sink = sink;
-		if (Directory.Exists(folder))
-		{
-			Directory.Delete(folder, true);
-		}
-	}
-
 	static Package Starter => DataContainer.Data.packageTables.packages[0];
-
-	/// <summary>From the intro to the first level of Starter, with the first-launch tutorial closed.</summary>
-	static string PlayFirstLevel()
-	{
-		Host.Do("tap OnClick_turns playAllModes0");
-		Host.Do("tap OnClick_Self Starter");
-		Host.Do("tap OnClickLevel 1");
-		Assert.Equal("TutorialPopup", Scene.Popups.Single().name);
-		return Host.Do("tap OnClickClose");
-	}
-
-	static string Solve(Level level)
-	{
-		string screen = null;
-		foreach (byte[] flow in level.flows)
-		{
-			screen = Host.Do("drag " + string.Join(" ", level.DeCompress(flow).Select(p => p.x + "," + p.y)));
-		}
-		return screen;
-	}
 
 	[Fact]
 	public void StartShowsTheIntroAndASecondStartKeepsTheRecords()

@@ -9,10 +9,8 @@ using UnityEngine;
 using Xunit;
 
 [Collection("Game")]
-public class ScreenTests : IDisposable
+public class ScreenTests : HostTest
 {
-    readonly string folder = Path.Combine(Path.GetTempPath(), "drawline-screens-" + Guid.NewGuid().ToString("N"));
-    readonly Action<string> sink = Debug.Sink;
     const string OldInstall = "{\"options\":\"{}\"}";
 
     /// <summary>Starts on the test's data folder; an old install has options but no data set.</summary>
@@ -27,15 +25,14 @@ public class ScreenTests : IDisposable
         return Host.Show();
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
-        Debug.Sink = sink;
+        base.Dispose();
         FB.Logout();
         PromotionPlanner.ScheduleForTest(null);
         Application.internetReachability = NetworkReachability.NotReachable;
         Engine.Reset();
         Wallet.current = null;
-        if (Directory.Exists(folder)) Directory.Delete(folder, true);
     }
 
     static int Count(string screen, string line) => screen.Split('\n').Count(l => l.Trim() == line);
@@ -70,8 +67,7 @@ public class ScreenTests : IDisposable
 
         Level level = Data.currentTimeAttackLevel;
         Assert.Equal(6, level.width);
-        foreach (byte[] flow in level.flows)
-            Host.Do("drag " + string.Join(" ", level.ToListPoint(flow).Select(p => p.x + "," + p.y)));
+        Solve(level);
         Assert.Equal(1, play.clearCount);
         Assert.NotSame(level, Data.currentTimeAttackLevel);
 
