@@ -1,5 +1,5 @@
-// The screens joined by [8 missing screens], opened where the game opens them: settings, the
-// background colour pickers, the hint and solution stores, remove ads and the review prompt.
+// The screens the game opens whose handlers are written here, opened where the game opens them:
+// settings, the background colour pickers, the hint and solution stores, remove ads and review.
 using System;
 using System.Collections.Generic;
 using System.IO;
