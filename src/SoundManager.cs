@@ -6,7 +6,7 @@ using UnityEngine;
 /// Holds the game's sound clips, named in the shipped file Resources/sounds; the first eight are
 /// the confirm notes a joined flow plays. Made on first use and kept across scene loads.
 /// </summary>
-public class SoundManager : MonoBehaviour
+public class SoundManager : PriveLio.SingletonMonoBehaviour<SoundManager>
 {
     class ClipTable
     {
@@ -17,21 +17,9 @@ public class SoundManager : MonoBehaviour
 
     private AudioSource source;
 
-    private static SoundManager instance;
-
-    public static SoundManager Instance
+    void Awake()
     {
-        get
-        {
-            if (instance == null)
-            {
-                GameObject obj = new GameObject("SoundManager");
-                DontDestroyOnLoad(obj);
-                instance = obj.AddComponent<SoundManager>();
-                instance.Load();
-            }
-            return instance;
-        }
+        Load();
     }
 
     private void Load()
