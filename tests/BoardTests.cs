@@ -27,6 +27,7 @@ public class BoardTests : IDisposable
 		}
 		Application.persistentDataPath = folder;
 		PlayerPrefs.Reload();
+		PriveLio.Platform.Init();
 		DataContainer<Root>.SetPostfix("NEW");
 		Debug.Errors.Clear();
 		ctrl = Board.Create();

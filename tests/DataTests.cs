@@ -18,6 +18,7 @@ public class DataTests : IDisposable
 	{
 		Application.persistentDataPath = folder;
 		PlayerPrefs.Reload();
+		PriveLio.Platform.Init();
 		DataContainer<Root>.SetPostfix("NEW");
 	}
 
@@ -90,9 +91,13 @@ public class DataTests : IDisposable
 
 	// Shipped data
 
-	[Fact]
-	public void ShippedLevelsAreSolvedByTheirFlows()
+	[Theory]
+	[InlineData("drawlineclassic")]
+	[InlineData("drawlinebranch")]
+	[InlineData("drawlinebridge")]
+	public void ShippedLevelsAreSolvedByTheirFlows(string appId)
 	{
+		PriveLio.Context.BMPlatform.appID = appId;
 		PackageTables tables = Restart("OLD").packageTables;
 		Assert.Equal(2, tables.achievements.Length);
 		Assert.Equal(3, tables.trialPackages.Length);

@@ -33,13 +33,21 @@ public class PackageTests : IDisposable
 
     static List<string> Names(IEnumerable<Data.Package> packages) => packages.Select(p => p.name).ToList();
 
+    /// <summary>The series of appId, on its own package table.</summary>
+    static void Series(string appId)
+    {
+        Context.BMPlatform.appID = appId;
+        DataContainer<Root>.SetPostfix("NEW");
+        PackageHelper.ChangeBinary(appId);
+    }
+
     [Theory]
     [InlineData("drawlineclassic")]
     [InlineData("drawlinebranch")]
     [InlineData("drawlinebridge")]
     public void Series_PurchasedNames_FollowWalletItems(string appId)
     {
-        PackageHelper.ChangeBinary(appId);
+        Series(appId);
         Assert.Empty(PackageHelper.PurchasedPackageNames);
 
         // An old premium id gives its "_new" set, once, and that package's set id.
@@ -94,20 +102,30 @@ public class PackageTests : IDisposable
         Assert.Equal(new[] { "premium_2" }, Names(PackageHelper.GetPackagesByID("premium_packages2_new")));
         Assert.Equal(new[] { "funny_branch", "funny_bridge" }, Names(PackageHelper.GetPackagesByGroupID("funny_packages")));
         Assert.Null(Row("classic_old_1"));
+    }
 
-        // The other series group the same table with their own modes.
-        PackageHelper.ChangeBinary("drawlinebranch");
-        Assert.Equal(PUZZLE_MODE.BRANCH, PackageHelper.currentMode);
-        Assert.Equal(PUZZLE_MODE.BRIDGE, Row("jump_1").PackMode());
-        Assert.True(Row("jump_1").IsHiddenMode());
-        Assert.False(Row("bonus_1").IsFree());
-        Assert.True(Row("premium_4").IsFree());
+    [Theory]
+    [InlineData("drawlineclassic", PUZZLE_MODE.CLASSIC)]
+    [InlineData("drawlinebranch", PUZZLE_MODE.BRANCH)]
+    [InlineData("drawlinebridge", PUZZLE_MODE.BRIDGE)]
+    public void EachSeriesTable_HeadersAreItsGroupsAndPaidSetsItsPremiumIds(string appId, PUZZLE_MODE mode)
+    {
+        Series(appId);
+        Assert.Equal(mode, PackageHelper.currentMode);
+        Data.Package[] packages = DataContainer.Data.packageTables.packages;
+        Assert.Equal(PackageHelper.invalidatePackageNames.OrderBy(n => n), Names(packages.Where(p => p.IsHeader())).OrderBy(n => n));
+        foreach (Data.Package package in packages.Where(p => !p.IsHeader()))
+        {
+            Assert.Equal(string.IsNullOrEmpty(package.iapNew), package.IsFree());
+            Assert.Equal(package.GroupID().StartsWith("classic") || package.GroupID().StartsWith("branch") || package.GroupID().StartsWith("jump"), package.IsHiddenMode());
+        }
+        Assert.All(PackageHelper.PremiumPackageNames, id => Assert.NotEmpty(PackageHelper.GetPackagesByID(id)));
 
-        PackageHelper.ChangeBinary("drawlinebridge");
-        Assert.Equal(PUZZLE_MODE.BRIDGE, PackageHelper.currentMode);
-        Assert.Equal(PUZZLE_MODE.BRANCH, Row("branch_1").PackMode());
-        Assert.False(Row("premium_2").IsFree());
-        Assert.True(Row("premium_3").IsFree());
+        // Its own free packages hold its own mechanic.
+        Func<Level, bool> mechanic = mode == PUZZLE_MODE.BRANCH ? level => level.flows.SelectMany(f => new[] { f[0], f[f.Length - 1] }).GroupBy(c => c).Any(g => g.Count() > 1)
+            : mode == PUZZLE_MODE.BRIDGE ? level => level.bridge != null || level.block != null || level.bend != null || level.cross != null
+            : level => level.bridge == null && level.block == null && level.bend == null && level.cross == null;
+        Assert.All(packages.Where(p => p.GroupID() == string.Empty).SelectMany(p => p.levelTables.levels), level => Assert.True(mechanic(level)));
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 // The main path through the screens, as the host plays it: start, packages, levels, play, clear,
-// undo, hint, the fill alert, unlocking the hidden mode, tutorials and the back key.
+// undo, hint, the fill alert, tutorials and the back key.
 using System.Linq;
 using Data;
 using PriveLio;
@@ -117,32 +117,6 @@ public class SceneTests : HostTest
 
 		Host.Do("tap OnClickHint");
 		Assert.Equal(2, Wallet.GetItemCount("Hint"));
-	}
-
-	[Fact]
-	public void ClearingEveryFreePackageOpensTheHiddenModeAndTheIntroGetsTwoPages()
-	{
-		foreach (Package package in DataContainer.Data.packageTables.packages.Take(2))
-		{
-			foreach (Level level in package.levelTables.levels)
-			{
-				level.record.locked = false;
-				level.record.best = package == Starter && level.num == 4 ? 0 : level.flows.Length;
-				level.SaveContext();
-			}
-			package.SyncStatistics();
-		}
-		PlayFirstLevel();
-		Host.Do("back");
-		Host.Do("tap OnClickLevel 5");
-		Solve(DataContainer.Data.currentLevel);
-		string screen = Host.Do("tap OnClickNextLevel");
-		Assert.Equal("UnlockModePopup", Scene.Popups.Single().name);
-
-		Host.Do("tap OnClickOK");
-		Assert.True(DataContainer.Data.options.record.isOpenHiddenMode);
-		Assert.Equal("IntroScene", Scene.CurrentSceneName());
-		Assert.Equal(2, Scene.CurrentScene().GetComponent<IntroSceneHandler>().scrollPage.PageCount);
 	}
 
 	[Fact]

@@ -38,15 +38,17 @@ namespace Data
 		}
 
 		/// <summary>
-		/// Reads the table and the records of the data set postfix over it. Packages named "_old"
-		/// (the original packages) belong to the OLD set only.
+		/// Reads the running series' table (Resources/APPID/packageTables) and the records of the
+		/// data set postfix over it. Packages named "_old" (the original packages) belong to the OLD
+		/// set only.
 		/// </summary>
 		internal static PackageTables Load(string postfix)
 		{
-			TextAsset asset = Resources.Load<TextAsset>("packageTables");
+			string path = PriveLio.Context.BMPlatform.appID + "/packageTables";
+			TextAsset asset = Resources.Load<TextAsset>(path);
 			if (null == asset)
 			{
-				Debug.LogError("Resources/packageTables is missing");
+				Debug.LogError("Resources/" + path + " is missing");
 			}
 
 			PackageTables tables = JsonConvert.DeserializeObject<PackageTables>(null == asset ? "{}" : asset.text);
