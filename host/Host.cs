@@ -34,6 +34,7 @@ public static class Host
     static void FreshStatics()
     {
         typeof(PackageHelper).GetField("initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        PriveLio.Platform.ShownAlert = null;
     }
 
     /// <summary>Carries out one typed command and tells what the screen then shows.</summary>
@@ -53,6 +54,14 @@ public static class Host
             case "mouse":
                 said = Mouse(words.Skip(1).Select(ParseScreen).ToArray());
                 break;
+            case "swipe":
+                said = Swipe(words.Length > 1 ? words[1] : null);
+                break;
+            case "yes":
+            case "no":
+                if (PriveLio.Platform.ShownAlert == null) said = "(no alert to answer)";
+                else PriveLio.Platform.AnswerAlert(words[0] == "yes");
+                break;
             case "back":
                 Input.keysUp.Add(KeyCode.Escape);
                 break;
@@ -62,7 +71,7 @@ public static class Host
             case "screen":
                 break;
             default:
-                said = "commands: tap METHOD [OBJECT NAME, PATH OR SHOWN TEXT], drag X,Y X,Y ..., mouse X,Y X,Y ..., back, wait [SECONDS], screen";
+                said = "commands: tap METHOD [OBJECT NAME, PATH OR SHOWN TEXT], drag X,Y X,Y ..., mouse X,Y X,Y ..., swipe left|right, yes, no, back, wait [SECONDS], screen";
                 break;
         }
         Engine.Wait(1f, Frame);
@@ -99,6 +108,25 @@ public static class Host
         return null;
     }
 
+    /// <summary>A finger drawn sideways across the pages of the screen on top, from one side of the
+    /// screen to the other: left shows the next page, right the one before.</summary>
+    static string Swipe(string way)
+    {
+        tk2dUIScrollPage pages = InputScreens().Select(s => s.GetComponentInChildren<tk2dUIScrollPage>()).FirstOrDefault(p => p != null);
+        if (pages == null || (way != "left" && way != "right")) return "swipe left|right (on a screen with pages)";
+        if (!Touchable(pages.gameObject)) return "(the pages take no finger now)";
+        tk2dUIItem item = pages.GetComponent<tk2dUIItem>();
+        float from = way == "left" ? Screen.width * 0.9f : Screen.width * 0.1f;
+        item.Press(new Vector2(from, Screen.height / 2f));
+        item.Move(new Vector2(Screen.width - from, Screen.height / 2f));
+        item.Release();
+        return null;
+    }
+
+    /// <summary>Whether a finger reaches the object: not when its collider (its own, else the first
+    /// one under it) is off, as on a device.</summary>
+    static bool Touchable(GameObject g) => g.GetComponentsInChildren<Collider>().FirstOrDefault()?.enabled ?? true;
+
     /// <summary>The screens that take input, top first: what is shown over the screens (such as
     /// the consent pages, which lock them), then the top popup alone, else the overlays and the
     /// scene; nothing of these while the screens are locked.</summary>
@@ -115,9 +143,17 @@ public static class Host
         return screens;
     }
 
+    /// <summary>The method a message of that name reaches, as SendMessage finds it: in the script's
+    /// class or a class it derives from, private ones too.</summary>
     static MethodInfo Method(GameObject g, string method) =>
-        g.GetComponents<MonoBehaviour>().SelectMany(mb => mb.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        g.GetComponents<MonoBehaviour>().SelectMany(mb => Classes(mb.GetType()))
+            .SelectMany(t => t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             .FirstOrDefault(m => m.Name == method && m.GetParameters().Length <= 1);
+
+    static IEnumerable<Type> Classes(Type type)
+    {
+        for (; type != typeof(MonoBehaviour); type = type.BaseType) yield return type;
+    }
 
     static bool Answers(GameObject g, string method) => Method(g, method) != null;
 
@@ -151,13 +187,16 @@ public static class Host
 
     /// <summary>A tap on a button: the message it sends, to its own script when that answers,
     /// else to the screen's handler or the script in the screen that answers, with the button's
-    /// part the method takes (its tk2dUIItem, its Toggle, switched as a tap switches it).</summary>
+    /// part the method takes (its tk2dUIItem, its Toggle, switched as a tap switches it). Nothing
+    /// happens on a button whose collider is off, nor under a system alert.</summary>
     static string Tap(string method, string objectName)
     {
+        if (PriveLio.Platform.ShownAlert != null) return "(the alert waits for yes or no)";
         foreach (GameObject screen in InputScreens())
         {
             GameObject target = objectName == null ? null : FindIn(screen, objectName) ?? FindByText(screen, objectName, method);
             if (objectName != null && target == null) continue;
+            if (target != null && !Touchable(target)) return "(" + objectName + " takes no tap now)";
             GameObject receiver = target != null && Answers(target, method) ? target
                 : screen.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => Answers(g, method));
             if (receiver == null) continue;
@@ -209,6 +248,9 @@ public static class Host
                     sb.Append("  ").Append(t.name).Append(": ").Append(text.Replace("\n", " / ")).Append("\n");
             }
         }
+        PriveLio.Platform.Alert alert = PriveLio.Platform.ShownAlert;
+        if (alert != null) sb.Append("[SystemAlert]\n  title: ").Append(alert.title).Append("\n  message: ").Append(alert.message)
+            .Append("\n  yes: ").Append(alert.yes).Append("\n  no: ").Append(alert.no).Append("\n");
         if (Scene.IsLocked) sb.Append("(locked").Append(Scene.LockMessage == null ? "" : ": " + Scene.LockMessage).Append(")\n");
         return sb.ToString();
     }

@@ -4,10 +4,15 @@ using System.Collections.Generic;
 /// <summary>
 /// Pages side by side, PageGap apart, one of them current. The pages are customPages where given,
 /// else made under this object. The screen's handler above it hears of page changes (IScrollPage)
-/// and, when it is an IScrollLevel, fills levelsPerPage copies of levelMold on each page.
+/// and, when it is an IScrollLevel, fills levelsPerPage copies of levelMold on each page. A finger
+/// drawn sideways across it (its tk2dUIItem) turns one page that way.
 /// </summary>
+[RequireComponent(typeof(tk2dUIItem))]
 public class tk2dUIScrollPage : MonoBehaviour
 {
+	// A finger moved farther sideways than this share of the screen's width is a swipe.
+	const float SwipeShare = 0.1f;
+
 	public GameObject[] customPages;
 	public GameObject levelMold;
 	public int levelsPerPage = 30;
@@ -17,12 +22,26 @@ public class tk2dUIScrollPage : MonoBehaviour
 	private int pageCount = 0;
 	private readonly List<GameObject> pages = new List<GameObject>();
 	private readonly Dictionary<GameObject, List<GameObject>> levels = new Dictionary<GameObject, List<GameObject>>();
+	private tk2dUIItem finger;
+	private Vector2 downAt;
 
 	void Awake()
 	{
 		if (levelMold != null)
 		{
 			levelMold.SetActive(false);
+		}
+		finger = GetComponent<tk2dUIItem>();
+		finger.OnDown += () => downAt = finger.Touch.position;
+		finger.OnRelease += OnSwipe;
+	}
+
+	void OnSwipe()
+	{
+		float moved = finger.Touch.position.x - downAt.x;
+		if (Mathf.Abs(moved) > Screen.width * SwipeShare)
+		{
+			ChangePage(pageIndex + (moved < 0 ? 1 : -1), true, 0.25f);
 		}
 	}
 

@@ -22,18 +22,12 @@ public class MissingScreenTests : HostTest
 
 	static Options.Record Options => DataContainer.Data.options.record;
 
-	/// <summary>Solves the level on show in its fewest moves (three stars); asNum stands the level
-	/// in for that one (the shipped packages are shorter than where the review prompt starts).
-	/// Then closes the clear popup, back to the levels.</summary>
-	static string SolveAndClose(int asNum = -1)
+	/// <summary>Solves the level on show in its fewest moves (three stars), then closes the clear
+	/// popup, back to the levels.</summary>
+	static string SolveAndClose()
 	{
-		Level level = DataContainer.Data.currentLevel;
-		Solve(level);
-		int num = level.num;
-		level.num = asNum < 0 ? num : asNum;
-		string screen = Host.Do("tap OnClickClose");
-		level.num = num;
-		return screen;
+		Solve(DataContainer.Data.currentLevel);
+		return Host.Do("tap OnClickClose");
 	}
 
 	static Cell[] Cells => Scene.CurrentScene().GetComponentsInChildren<Cell>();
@@ -105,7 +99,11 @@ public class MissingScreenTests : HostTest
 		Assert.Empty(Scene.Popups);
 
 		Host.Do("tap OnClickNextLevel");
-		Assert.Contains("buttons0: 3 Solutions $0.99", Host.Do("tap OnBtnUseSolution btnSolution"));
+		Assert.Contains("message: IDM_SOLUTION_NO", Host.Do("tap OnBtnUseSolution btnSolution"));
+		Host.Do("no");
+		Assert.Empty(Scene.Popups);
+		Host.Do("tap OnBtnUseSolution btnSolution");
+		Assert.Contains("buttons0: 3 Solutions $0.99", Host.Do("yes"));
 		Assert.Equal("StorePopupSolution", Scene.Popups.Single().name);
 		Host.Do("back");
 
@@ -120,10 +118,16 @@ public class MissingScreenTests : HostTest
 	[Fact]
 	public void RemoveAdsOnlyWhenPaidAndThenTheAdManagerGoes()
 	{
+		// An install the staged roll-out of ads takes in.
+		PlayerPrefs.SetInt("IncrementalUpdate", 45);
+		PlayerPrefs.Save();
+		Host.Start(folder);
 		PlayFirstLevel();
 		Options.isOpenHiddenMode = true;
-		Director.isApplyAd = Director.isVaildRemoveAds = true;
-		Assert.Contains("Remove Ads $1.99", SolveAndClose());
+		Solve(DataContainer.Data.currentLevel);
+		Host.Do("wait 1");
+		Assert.Equal(1, Context.BADManager.TotalImpressionCount);
+		Assert.Contains("Remove Ads $1.99", Host.Do("tap OnClickClose"));
 		Host.Do("tap OnClickBuy");
 		Assert.False(PriveLio.Store.UncleBill.IsRich);
 		Assert.DoesNotContain(log, l => l.Contains("AdManager destroy"));
@@ -145,12 +149,28 @@ public class MissingScreenTests : HostTest
 		Assert.True(DateTime.TryParse(Options.showReviewPopupDate, out DateTime later));
 		Assert.True((DateTime.Now - later).TotalMinutes < 5);
 
-		PlayFirstLevel();
+		// Saved progress: Regular open and cleared up to level 59.
+		Package regular = DataContainer.Data.packageTables.packages[1];
+		regular.record.locked = false;
+		regular.SaveContext();
+		foreach (Level level in regular.levelTables.levels.Take(60))
+		{
+			level.record.locked = false;
+			level.record.best = level.num < 59 ? level.flows.Length : 0;
+			level.SaveContext();
+		}
+		Host.Start(folder);
+		Host.Do("tap OnClick_turns playAllModes0");
+		Host.Do("tap OnClick_Self Regular");
+		Host.Do("swipe left");
+		Assert.Equal(1, DataContainer.Data.currentPackage.record.page);
+		Host.Do("tap OnClickLevel 60");
+		Host.Do("tap OnClickClose");
 		Options.isOpenHiddenMode = true;
-		Assert.DoesNotContain("[ReviewPopup]", SolveAndClose(59));
-		Host.Do("tap OnClickLevel 1");
+		Assert.DoesNotContain("[ReviewPopup]", SolveAndClose());
+		Host.Do("tap OnClickLevel 60");
 		Options.showReviewPopupDate = DateTime.Now.AddDays(-1).ToString();
-		Assert.Contains("[ReviewPopup]", SolveAndClose(59));
+		Assert.Contains("[ReviewPopup]", SolveAndClose());
 
 		Host.Do("tap OnClickRate");
 		Assert.True(Options.isWriteReview);

@@ -29,8 +29,7 @@ public class ScreenTests : HostTest
     {
         base.Dispose();
         FB.Logout();
-        PromotionPlanner.ScheduleForTest(null);
-        Application.internetReachability = NetworkReachability.NotReachable;
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Engine.Reset();
         Wallet.current = null;
     }
@@ -163,11 +162,8 @@ public class ScreenTests : HostTest
     [Fact]
     public void GiftPopup_ShowsThePlanAndDeliversIt()
     {
-        PromotionPlanner.ScheduleForTest(new PromotionPlanner.Plan
-        {
-            items = new[] { new PromotionPlanner.Item { item = "hint_5" } },
-            text = "A gift",
-        });
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "gift.json"), "{\"items\":[{\"item\":\"hint_5\"}],\"text\":\"A gift\"}");
         string s = Start();
         Assert.Contains("[GiftPopup]", s);
         Assert.Contains("count: 5", s);
@@ -207,6 +203,7 @@ public class ScreenTests : HostTest
             return shown;
         }
 
+        Application.internetReachability = NetworkReachability.NotReachable;
         string s = Step(FacebookConnectState.LOGIN_STEP1);
         Assert.Contains("title: Facebook Connect", s);
         Assert.Contains("message: Would you like to play the same / Draw Line Classic game on all / devices?", s);

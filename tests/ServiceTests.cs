@@ -32,7 +32,6 @@ public class ServiceTests : IDisposable
         Debug.Sink = sink;
         FB.Logout();
         Social.Active = null;
-        PromotionPlanner.ScheduleForTest(null);
         Wallet.current = null;
         foreach (string folder in folders)
             if (Directory.Exists(folder)) Directory.Delete(folder, true);
@@ -188,11 +187,8 @@ public class ServiceTests : IDisposable
     [Fact]
     public void GiftPlan_DeliversItsItemsIntoTheWallet()
     {
-        PromotionPlanner.ScheduleForTest(new PromotionPlanner.Plan
-        {
-            items = new[] { new PromotionPlanner.Item { item = "hint_5" }, new PromotionPlanner.Item { item = "adfree" } },
-            text = "A gift",
-        });
+        Directory.CreateDirectory(Application.persistentDataPath);
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "gift.json"), "{\"items\":[{\"item\":\"hint_5\"},{\"item\":\"adfree\"}],\"text\":\"A gift\"}");
         PromotionPlanner.Plan gift = null;
         PromotionPlanner.LoadSchedules(ok => gift = PromotionPlanner.CurrentGift);
         int hints = Wallet.GetItemCount("Hint");

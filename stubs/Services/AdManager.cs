@@ -1,6 +1,7 @@
 // Stand-in for the framework's ad manager (the MonoBehaviour behind PriveLio.Context.BADManager):
-// the called members only. No ad network can be reached here, so no ad is ever available or
-// shown and no impression is counted; ShowAd still calls back (with false) so the game goes on.
+// the called members only. No ad network can be reached here: while started and not destroyed it
+// shows a blank ad whenever asked (a log line), counting the impression, raising OnAdOpened and
+// calling back true; otherwise it has no ad and calls back false, so the game goes on.
 using System;
 using UnityEngine;
 
@@ -8,34 +9,45 @@ namespace PriveLio.Promotion
 {
     public class AdManager : MonoBehaviour
     {
-        /// <summary>Raised when an ad opens; never, here.</summary>
+        /// <summary>Raised when an ad opens.</summary>
         public event Action OnAdOpened;
 
-        public int TotalImpressionCount
-        {
-            get { return 0; }
-        }
+        bool started;
+
+        public int TotalImpressionCount { get; private set; }
 
         public void StartAdManager()
         {
+            started = true;
             Debug.Log("AdManager start");
         }
 
         public void DestroyAdManager()
         {
+            started = false;
             Debug.Log("AdManager destroy");
         }
 
         public bool IsPossibleToShowAd(string zone)
         {
-            return false;
+            return started;
         }
 
         public void ShowAd(string zone, bool force, Action<bool> callback)
         {
-            Debug.Log("AdManager ShowAd " + zone + " : no ad");
+            if (started)
+            {
+                TotalImpressionCount++;
+                Debug.Log("AdManager ShowAd " + zone + " : a blank ad, impression " + TotalImpressionCount);
+                if (OnAdOpened != null)
+                    OnAdOpened();
+            }
+            else
+            {
+                Debug.Log("AdManager ShowAd " + zone + " : no ad");
+            }
             if (callback != null)
-                callback(false);
+                callback(started);
         }
     }
 }

@@ -1,8 +1,11 @@
 // Stand-in for the framework's promotion server (gift schedules): the called members only. The
-// server has no schedule of its own; only a test's own call to ScheduleForTest puts a gift plan
-// on it. LoadSchedules answers at once; a plan's DeliverGift gives its shop items' rewards into
-// the wallet, once.
+// server's schedule for this player is the file gift.json in the data folder, when the user has
+// written one (a plan: {"items":[{"item":"hint_5"}],"text":"A gift"}); without it there is no gift.
+// LoadSchedules reads it at once; a plan's DeliverGift gives its shop items' rewards into the
+// wallet, once, and the server then holds no gift for the player (the file goes).
 using System;
+using System.IO;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace PriveLio
@@ -37,30 +40,28 @@ namespace PriveLio
                     Wallet.Gain(shopItem, "gift");
                 }
                 Wallet.Save();
+                File.Delete(ScheduleFile);
             }
         }
 
+        static string ScheduleFile
+        {
+            get { return Path.Combine(Application.persistentDataPath, "gift.json"); }
+        }
+
         static Plan scheduled;
-        static bool loaded;
 
         /// <summary>The scheduled gift not yet delivered, once the schedules are loaded; else null.</summary>
         public static Plan CurrentGift
         {
-            get { return loaded && scheduled != null && !scheduled.delivered ? scheduled : null; }
+            get { return scheduled != null && !scheduled.delivered ? scheduled : null; }
         }
 
         public static void LoadSchedules(Action<bool> callback)
         {
-            loaded = true;
+            scheduled = File.Exists(ScheduleFile) ? JsonConvert.DeserializeObject<Plan>(File.ReadAllText(ScheduleFile)) : null;
             if (callback != null)
                 callback(true);
-        }
-
-        /// <summary>For tests only: the server's schedule holds this gift plan (null: none).</summary>
-        public static void ScheduleForTest(Plan plan)
-        {
-            scheduled = plan;
-            loaded = false;
         }
     }
 }

@@ -92,7 +92,8 @@ namespace UnityEngine
         public static string productName = "";
         public static string version = "1.0";
         public static int targetFrameRate = 60;
-        public static NetworkReachability internetReachability = NetworkReachability.NotReachable;
+        /// <summary>The services here are stand-ins that all answer, so the device has a network.</summary>
+        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static readonly List<string> OpenedURLs = new List<string>();
         public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("OpenURL " + url); }
         public static void Quit() { Debug.Log("Application.Quit"); }
