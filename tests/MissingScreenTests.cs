@@ -149,7 +149,9 @@ public class MissingScreenTests : HostTest
 		Assert.True(DateTime.TryParse(Options.showReviewPopupDate, out DateTime later));
 		Assert.True((DateTime.Now - later).TotalMinutes < 5);
 
-		// Saved progress: Regular open and cleared up to level 59.
+		// Saved progress: Regular open and cleared up to level 59, in an install that ads (whose
+		// remove-ads prompt would come first) do not reach.
+		PlayerPrefs.SetInt("IncrementalUpdate", 0);
 		Package regular = DataContainer.Data.packageTables.packages[1];
 		regular.record.locked = false;
 		regular.SaveContext();
