@@ -123,6 +123,7 @@ public class AchievementReporter
         if (!Social.localUser.authenticated)
             yield return 0;
 
+        SyncAchievement(isForced);
         LeaderBoardReporter.SyncLeaderBoard();
     }
     #endregion

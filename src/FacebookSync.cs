@@ -9,13 +9,18 @@ using UnityEngine;
 public static class FacebookSync
 {
     /// <summary>
-    /// Called after the SDK's login, whatever its result: callback gets whether a user is now
-    /// signed in.
+    /// Called after the SDK's login, whatever its result: keeps the signed-in user's name for the
+    /// leaderboard records; callback gets whether a user is now signed in.
     /// </summary>
     public static void LogIn(Action<bool> callback)
     {
         bool success = IsLogin();
         Debug.Log("FacebookSync LogIn : " + success);
+        if (success)
+        {
+            PlayerPrefs.SetString("MyFacebookName", FB.UserName);
+            PlayerPrefs.Save();
+        }
         if (callback != null)
             callback(success);
     }

@@ -450,6 +450,12 @@ public class IntroSceneHandler : MonoBehaviour, IScrollPage, IHandlerBase, IGame
 
 	private void ShowUpdatePopup()
 	{
+		if(DataContainer<Data.Root>.Data.options.record.isFirstUpdate)
+		{
+			DataContainer<Data.Root>.Data.options.record.isFirstUpdate = false;
+			DataContainer<Data.Root>.Data.options.SaveContext();
+			Scene.ShowPopup("UpdatePopup");
+		}
 	}
 	private void SetTitle()
 	{

@@ -88,9 +88,9 @@ public class PuzzleCtrl : MonoBehaviour
                 cell.color = Color.black;
             }
 
-            // Cells of solution flows are tinted at a quarter of the flow's colour strength. When
-            // the value is false their backgrounds are cleared as well. Cells outside any flow
-            // stay black.
+            // Cells of solution flows are tinted through their backgrounds at a quarter of the
+            // flow's colour strength; when the value is false the backgrounds are cleared. Cells
+            // outside any flow stay black.
             for (int index = 0; index < levelTable.flows.Length; index++)
             {
                 byte[] connected = levelTable.flows[index];
@@ -105,6 +105,7 @@ public class PuzzleCtrl : MonoBehaviour
 
                     cell.color = flowColor;
                     cell.color.a = 0.25f;
+                    cell.bg.color = cell.color;
 
                     if (!value)
                     {

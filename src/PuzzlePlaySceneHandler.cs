@@ -300,8 +300,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		
 		if(tutorialNum == 0)
 		{
-			// The intro tutorial clears no first-launch flag here, so it shows again on each load
-			// while isFirstLaunch stays set.
+			// The intro tutorial clears the first-launch flag itself when it opens.
 			Scene.ShowPopup("TutorialPopup", null, delegate(object close){
 				isOpenedPopup = false;
 			});
@@ -464,8 +463,10 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 					Scene.ShowPopup("PackageAlertPopup", alertParam, delegate(object close){
 						CloseCallback(closeMessage);
 					});
+					return;
 				}
 			}
+			CloseCallback(closeMessage);
 		}
 		else if(Director.isApplyAd && Director.isVaildRemoveAds && !PriveLio.Store.UncleBill.IsRich)
 		{

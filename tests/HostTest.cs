@@ -21,6 +21,15 @@ public abstract class HostTest : IDisposable
 		}
 	}
 
+	/// <summary>The first start of an install on the data folder, past the update popup that its
+	/// first intro shows.</summary>
+	protected static string FirstStart(string dataPath)
+	{
+		Host.Start(dataPath);
+		Assert.Equal("UpdatePopup", Scene.Popups.Single().name);
+		return Host.Do("tap OnClickOK");
+	}
+
 	/// <summary>From the intro to Starter's first level, with the first-launch tutorial closed.</summary>
 	protected static string PlayFirstLevel()
 	{

@@ -17,7 +17,7 @@ public class MissingScreenTests : HostTest
 	public MissingScreenTests()
 	{
 		Debug.Sink = line => log.Add(line);
-		Host.Start(folder);
+		FirstStart(folder);
 	}
 
 	static Options.Record Options => DataContainer.Data.options.record;
@@ -91,10 +91,11 @@ public class MissingScreenTests : HostTest
 	public void SolutionIsPaidOnceALevelAndOpensItsStoreWhenNoneIsLeft()
 	{
 		PlayFirstLevel();
-		Assert.All(Cells, c => Assert.Equal(Color.black, c.color));
+		Assert.All(Cells, c => Assert.NotEqual(0.25f, c.bg.color.a));
 		Assert.Contains("textSolutions: +", Host.Do("tap OnBtnUseSolution btnSolution"));
 		Assert.True(DataContainer.Data.currentLevel.record.solution);
-		Assert.All(Cells, c => Assert.Equal(0.25f, c.color.a));
+		Assert.All(Cells, c => Assert.Equal(c.color, c.bg.color));
+		Assert.All(Cells, c => Assert.Equal(0.25f, c.bg.color.a));
 		Host.Do("tap OnBtnUseSolution btnSolution");
 		Assert.Empty(Scene.Popups);
 
@@ -108,10 +109,10 @@ public class MissingScreenTests : HostTest
 		Host.Do("back");
 
 		Host.Do("tap OnClickPrevLevel");
-		Assert.All(Cells, c => Assert.Equal(Color.black, c.color));
+		Assert.All(Cells, c => Assert.NotEqual(0.25f, c.bg.color.a));
 		Host.Do("tap OnBtnUseSolution btnSolution");
 		Assert.Empty(Scene.Popups);
-		Assert.All(Cells, c => Assert.Equal(0.25f, c.color.a));
+		Assert.All(Cells, c => Assert.Equal(0.25f, c.bg.color.a));
 		Assert.Equal(0, Wallet.GetItemCount("Solution"));
 	}
 

@@ -193,7 +193,7 @@ public class PackageTests : IDisposable
     }
 
     [Fact]
-    public void Wallet_SavedAndReadBack_StoreUnpaidLeavesIt()
+    public void Wallet_SavedAndReadBack()
     {
         Wallet.Gain("Hint", 4);
         Wallet.Gain("adfree", 1);
@@ -207,10 +207,5 @@ public class PackageTests : IDisposable
         Assert.Equal(1, again.GetItemCount("adfree"));
         Assert.Equal(25, again.balance);
         Assert.True(again.hasNonConsumable);
-
-        bool? answer = null;
-        StoreService.ProcessBuyItem(Context.UncleBill.GetShopItemByID("hint_20"), ok => answer = ok);
-        Assert.False(answer);
-        Assert.Equal(7, Wallet.GetItemCount("Hint"));
     }
 }

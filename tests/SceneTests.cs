@@ -12,7 +12,7 @@ public class SceneTests : HostTest
 	public SceneTests()
 	{
 		Debug.Sink = line => { };
-		Host.Start(folder);
+		FirstStart(folder);
 	}
 
 	static Package Starter => DataContainer.Data.packageTables.packages[0];
@@ -117,6 +117,25 @@ public class SceneTests : HostTest
 
 		Host.Do("tap OnClickHint");
 		Assert.Equal(2, Wallet.GetItemCount("Hint"));
+	}
+
+	[Fact]
+	public void NextAfterAPackagesLastLevelWithTheNextPackageOpenGoesBackToThePackages()
+	{
+		foreach (Level level in Starter.levelTables.levels)
+		{
+			level.record.locked = false;
+			level.SaveContext();
+		}
+		DataContainer.Data.packageTables.packages[1].record.locked = false;
+		DataContainer.Data.options.record.isOpenHiddenMode = true;
+		PlayFirstLevel();
+		Host.Do("back");
+		Host.Do("tap OnClickLevel 5");
+		Solve(DataContainer.Data.currentLevel);
+		Host.Do("tap OnClickNextLevel");
+		Assert.Empty(Scene.Popups);
+		Assert.Equal("PackageScene", Scene.CurrentSceneName());
 	}
 
 	[Fact]

@@ -13,7 +13,8 @@ public class ScreenTests : HostTest
 {
     const string OldInstall = "{\"options\":\"{}\"}";
 
-    /// <summary>Starts on the test's data folder; an old install has options but no data set.</summary>
+    /// <summary>The first start on the test's data folder; an old install has options but no data
+    /// set.</summary>
     string Start(string prefs = null)
     {
         if (prefs != null)
@@ -21,8 +22,7 @@ public class ScreenTests : HostTest
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "PlayerPrefs.json"), prefs);
         }
-        Host.Start(folder);
-        return Host.Show();
+        return FirstStart(folder);
     }
 
     public override void Dispose()
@@ -80,7 +80,7 @@ public class ScreenTests : HostTest
         Assert.True(play.timeOverTick > 55f);
 
         // Size and best are kept for the next start.
-        Start();
+        Host.Start(folder);
         s = Host.Do("tap OnClick_timeAttack playAllModes0");
         Assert.Contains("ui_btnBoardSize_textSize: 6x6", s);
         Assert.Equal(1, Count(s, "textRecord: 1"));
@@ -164,27 +164,52 @@ public class ScreenTests : HostTest
     {
         Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "gift.json"), "{\"items\":[{\"item\":\"hint_5\"}],\"text\":\"A gift\"}");
-        string s = Start();
+        Host.Start(folder);
+        string s = Host.Show();
         Assert.Contains("[GiftPopup]", s);
         Assert.Contains("count: 5", s);
         Assert.Contains("price: 0.99", s);
         Assert.Contains("message: A gift", s);
         int hints = Wallet.GetItemCount("Hint");
         Host.Do("tap OnClickOK");
-        Assert.Empty(Scene.Popups);
+        Assert.Equal("UpdatePopup", Scene.Popups.Single().name);
         Assert.Equal(hints + 5, Wallet.GetItemCount("Hint"));
     }
 
     [Fact]
-    public void UpdatePopup_NamesTheOtherModesAndTheApp()
+    public void UpdatePopup_ShowsOnceAtTheFirstIntroNamingTheOtherModesAndTheApp()
     {
-        Start();
-        Scene.ShowPopup("UpdatePopup");
+        Host.Start(folder);
         string s = Host.Show();
+        Assert.Contains("[UpdatePopup]", s);
         Assert.Contains("enjoying Draw Line Classic.", s);
         Assert.Contains("Funny Branch</color> and / <color=#ed4d60ff>Funny Jump packages", s);
         Host.Do("tap OnClickOK");
         Assert.Empty(Scene.Popups);
+        Host.Do("tap OnClick_turns playAllModes0");
+        Host.Do("back");
+        Assert.Empty(Scene.Popups);
+
+        Host.Start(folder);
+        Assert.Empty(Scene.Popups);
+    }
+
+    [Fact]
+    public void Leaderboard_SignInReportsTheAchievementsEarnedSignedOut()
+    {
+        Start();
+        Data.Package starter = Data.packageTables.packages[0];
+        foreach (Level level in starter.levelTables.levels)
+        {
+            level.record.best = level.flows.Length;
+            level.SaveContext();
+        }
+        starter.SyncStatistics();
+        Assert.False(PlayerPrefs.HasKey("PPrefsSocialPlatform.achievement.achievement.free_1.clear"));
+
+        Host.Do("tap OnClickLeaderBoard");
+        Assert.Equal(100f, PlayerPrefs.GetFloat("PPrefsSocialPlatform.achievement.achievement.free_1.clear"));
+        Assert.Equal(100f, PlayerPrefs.GetFloat("PPrefsSocialPlatform.achievement.achievement.free_1.perfect"));
     }
 
     [Theory]
@@ -214,10 +239,15 @@ public class ScreenTests : HostTest
         Assert.Equal(false, result); // the SDK refuses
         // The user accepts the SDK's login.
         string user = "user-" + Guid.NewGuid().ToString("N");
-        FB.SignInAtNextLoginForTest(user);
+        FB.SignInAtNextLoginForTest(user, "Ann Example");
         Step(FacebookConnectState.LOGIN_STEP1);
         Assert.Equal(true, result);
         Assert.True(FacebookSync.IsLogin());
+        // The records the sync sends carry the user's name.
+        string name = null;
+        Playtomic.Leaderboards.List(new Playtomic.PLeaderboardOptions { table = "drawlineclassic_timeattack" },
+            (scores, count, response) => name = scores.Single(score => score.playerid == user).playername);
+        Assert.Equal("Ann Example", name);
         Scene.Unlock(); // the sync's loading lock is the opener's to lift
         Assert.Contains("title: Success!", Step(FacebookConnectState.LOGIN_STEP2));
         Assert.Null(result);

@@ -32,7 +32,7 @@ public class SeriesTests : HostTest
 		string settings = Path.Combine(copy, "settings.json");
 		File.WriteAllText(settings, File.ReadAllText(settings).Replace("drawlineclassic", appId));
 		Application.resourcesPath = copy;
-		Host.Start(Path.Combine(folder, "save"));
+		FirstStart(Path.Combine(folder, "save"));
 	}
 
 	static IEnumerable<string> Lines(string screen, string start) =>

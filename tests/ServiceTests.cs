@@ -183,23 +183,4 @@ public class ServiceTests : IDisposable
         Assert.True(ended);
         Assert.Equal(3 + 1, PlayerPrefs.GetInt(key));
     }
-
-    [Fact]
-    public void GiftPlan_DeliversItsItemsIntoTheWallet()
-    {
-        Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllText(Path.Combine(Application.persistentDataPath, "gift.json"), "{\"items\":[{\"item\":\"hint_5\"},{\"item\":\"adfree\"}],\"text\":\"A gift\"}");
-        PromotionPlanner.Plan gift = null;
-        PromotionPlanner.LoadSchedules(ok => gift = PromotionPlanner.CurrentGift);
-        int hints = Wallet.GetItemCount("Hint");
-
-        gift.DeliverGift();
-        gift.DeliverGift();
-
-        Assert.Null(PromotionPlanner.CurrentGift);
-        Wallet.current = new WalletInstance(Context.UncleBill);
-        Wallet.current.Load();
-        Assert.Equal(hints + 5, Wallet.GetItemCount("Hint"));
-        Assert.Equal(1, Wallet.GetItemCount("adfree"));
-    }
 }

@@ -29,6 +29,10 @@ namespace Data
 			public bool isFirstBend = true;
 			public bool isFirstTimeAttack = true;
 			public bool isFirstPackage = true;
+			/// <summary>
+			/// Whether the update popup (what this update added) is still to be shown.
+			/// </summary>
+			public bool isFirstUpdate = true;
 			public bool isWriteReview = false;
 			/// <summary>
 			/// When the review prompt was last put off, or "none" before it was ever shown.
