@@ -58,15 +58,13 @@ public class SeriesTests : HostTest
 
 		// Every free level cleared but the last, which the player clears.
 		List<Package> free = PackageSceneHandler.freePackages;
+		Level last = free.Last().levelTables.levels.Last();
 		foreach (Level level in free.SelectMany(package => package.levelTables.levels))
 		{
 			level.record.locked = false;
-			level.record.best = level.flows.Length;
+			level.record.best = level == last ? 0 : level.flows.Length;
 			level.SaveContext();
 		}
-		Level last = free.Last().levelTables.levels.Last();
-		last.record.best = 0;
-		last.SaveContext();
 		free.ForEach(package => package.SyncStatistics());
 		Host.Do("tap OnClick_Self Regular");
 		Host.Do("tap OnClickLevel " + (last.num + 1));
