@@ -91,14 +91,20 @@ public class tk2dUIScrollPage : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Makes page index current (clamped to the pages there are), lays every page out and tells
-	/// the handler; animate and time are how long a swipe would take on screen.
+	/// Makes page index current (clamped to the pages there are), shows only the first PageCount
+	/// pages, lays them out and tells the handler; animate and time are how long a swipe would take
+	/// on screen.
 	/// </summary>
 	public void ChangePage(int index, bool animate, float time)
 	{
 		pageIndex = Mathf.Clamp(index, 0, Mathf.Max(0, pageCount - 1));
 		IScrollPage pageHandler = FindHandler<IScrollPage>();
 		IScrollLevel levelHandler = FindHandler<IScrollLevel>();
+		int made = Mathf.Max(pages.Count, customPages != null ? customPages.Length : 0);
+		for (int i = 0; i < made; i++)
+		{
+			Page(i).SetActive(i < pageCount);
+		}
 		for (int i = 0; i < pageCount; i++)
 		{
 			GameObject page = Page(i);

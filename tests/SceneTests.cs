@@ -120,6 +120,20 @@ public class SceneTests : HostTest
 	}
 
 	[Fact]
+	public void AShorterPackagesLevelsShowNoPageOfTheLongerOneBefore()
+	{
+		Package regular = DataContainer.Data.packageTables.packages[1];
+		regular.record.locked = false;
+		regular.levelTables.levels[30].record.locked = false;
+		Host.Do("tap OnClick_turns playAllModes0");
+		Assert.Contains("number: 31", Host.Do("tap OnClick_Self Regular"));
+		Host.Do("back");
+		Assert.DoesNotContain("number: 31", Host.Do("tap OnClick_Self Starter"));
+		Host.Do("tap OnClickLevel 31");
+		Assert.Equal("LevelScene", Scene.CurrentSceneName());
+	}
+
+	[Fact]
 	public void NextAfterAPackagesLastLevelWithTheNextPackageOpenGoesBackToThePackages()
 	{
 		foreach (Level level in Starter.levelTables.levels)
