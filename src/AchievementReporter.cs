@@ -120,7 +120,7 @@ public class AchievementReporter
 
     private static IEnumerator coSyncSocial(bool isForced)
     {
-        if (!Social.localUser.authenticated)
+        while (!Social.localUser.authenticated)
             yield return 0;
 
         SyncAchievement(isForced);

@@ -166,6 +166,8 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     public void OnLeavePopup()
     {
         Messenger<bool>.Broadcast("REQUEST_BLUR", false);
+        // The button delay, the ad and the stars wait no longer once the popup is gone.
+        CancelInvoke();
 
         // Completing the sequence and resetting each star leaves them ready for the next time the
         // popup opens.

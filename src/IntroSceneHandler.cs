@@ -122,6 +122,13 @@ public class IntroSceneHandler : MonoBehaviour, IScrollPage, IHandlerBase, IGame
 			initialized = true;
 			SetTitle ();
 		}		
+		else
+		{
+			// The menu that left was tweened down: it goes back to where it rests before the
+			// menus are switched and its resting position is read again.
+			HOTween.Complete (menuMain.transform);
+			menuMain.transform.localPosition = this.menuMainStartPos;
+		}
 
 		// The page-change sound is muted while the starting page is chosen below, and switched
 		// back on afterwards.

@@ -148,8 +148,8 @@ public class LevelHandler : MonoBehaviour
     {
         float width = stars[0].renderer.bounds.size.x;
         // Starts the row left of centre. For example, width 0.3 and 3 stars give offset -(0.6 +
-        // 0.06) / 2 = -0.33, and a step of 0.35 places them at x = -0.33, 0.02 and 0.37.
-        float offset = (width * (starCount - 1) + 0.03f * (starCount - 1)) * -0.5f;
+        // 0.1) / 2 = -0.35, and a step of 0.35 places them at x = -0.35, 0 and 0.35.
+        float offset = (width * (starCount - 1) + 0.05f * (starCount - 1)) * -0.5f;
 
         for (int i = 0; i < stars.Length; i++)
         {

@@ -96,6 +96,7 @@ public static class PackageHelper
             packageInfos.Add(package, new PackageInfo(package, groupID, groupName, isInvalidate, isInvalidateIAP, isHiddenMode, currentPuzzleMode));
         }
         purchasedPackageNames = GetPurchasedPackageNames();
+        Wallet.itemChangedCallback -= OnItemChanged;
         Wallet.itemChangedCallback += OnItemChanged;
 
         initialized = true;

@@ -150,13 +150,15 @@ using Playtomic;
         public void SyncAllPackageLevelClearInfo(System.Action<SYNC_MESSAGE, Package, bool> callback = null)
         {
             Package[] packages = DataContainer<Data.Root>.Data.packageTables.packages;
-            int i, packageLength = packages.Length;
+            int i, packageLength = packages.Length, synced = 0;
+            // The last flag goes with the last answer to come back, whichever package it is for.
+            int toSync = System.Array.FindAll(packages, package => !PackageHelper.IsHeader(package)).Length;
             for (i = 0; i < packageLength; i++)
             {
                 if(PackageHelper.IsHeader(packages[i]))
                     continue;
 
-                SyncPackageLevelClearInfo(i, packages[i], delegate(int _i, SYNC_MESSAGE sync, Package _package) { if (null != callback) callback(sync, _package, _i == packageLength - 1); });
+                SyncPackageLevelClearInfo(i, packages[i], delegate(int _i, SYNC_MESSAGE sync, Package _package) { if (null != callback) callback(sync, _package, ++synced == toSync); });
             }
         }
 
@@ -203,7 +205,7 @@ using Playtomic;
             LevelTables levelTable = package.levelTables;
 
             int toSave = 0;
-            for(int i = 0, count = levelTable.levels.Length; i < count; i++)
+            for(int i = 0, count = Mathf.Min(levelTable.levels.Length, curLevelRecordBest.Length - 1); i < count; i++)
             {
                 int last_score = System.Convert.ToInt32(curLevelRecordBest[i]);
                 if (last_score == 0 && levelTable.levels[i].record.best == 0)
@@ -298,6 +300,8 @@ using Playtomic;
 
             for(int i = 0; i < timeAttack.Length; i++)
             {
+                if(!timeDics.ContainsKey(timeAttack[i].time.ToString()))
+                    continue;
                 if(timeAttack[i].record.count == -1 && timeDics[timeAttack[i].time.ToString()] == -1)
                     continue;
 

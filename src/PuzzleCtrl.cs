@@ -1190,12 +1190,17 @@ public class PuzzleCtrl : MonoBehaviour
         if (flowTracks.Count <= 0)
             return;
 
-        FlowHole flow = flowTracks[flowTracks.Count - 1].startCell.flowHole;
+        // A tap on a hole pushes an empty snapshot: there is no path to cut, only the rest to
+        // replay, which draws the tapped flow again.
+        if (null != flowTracks[flowTracks.Count - 1].startCell)
+        {
+            FlowHole flow = flowTracks[flowTracks.Count - 1].startCell.flowHole;
 
-        flow.PathCutOff();
-        flow.path.InvalidateBackground(false, 0);
-        currentPath.AddRange(flow.path);
-        flow.path.Trim(0, flow);
+            flow.PathCutOff();
+            flow.path.InvalidateBackground(false, 0);
+            currentPath.AddRange(flow.path);
+            flow.path.Trim(0, flow);
+        }
         flowTracks.RemoveAt(flowTracks.Count - 1);
 
         for (int i = 0; i < flowTracks.Count; i++)
@@ -1396,10 +1401,9 @@ public class PuzzleCtrl : MonoBehaviour
 
     public bool IsComplete()
     {
-        // The puzzle is complete when the number of connected flows equals half the hole count. In
-        // link mode the repeated last endpoint makes the hole count odd, so integer division drops
-        // that extra hole.
-        if (listHole.Count / 2 == CalcFlowConnectedCount() ) 
+        // The puzzle is complete when every flow is connected. The hole count would not tell: link
+        // mode repeats the last endpoint, and each branch cell adds a dummy hole.
+        if (levelTable.flows.Length == CalcFlowConnectedCount() ) 
         {
             return true;
         }

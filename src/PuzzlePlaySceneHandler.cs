@@ -39,7 +39,8 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	Dictionary<string, string> fbApplink = new Dictionary<string, string>() {
 		{"drawlineclassic", "https://fanpage.example/drawlineclassic"},
 		{"drawlinebranch",  "https://fanpage.example/drawlinebranch"},
-		{"drawlinebridge",  "https://fanpage.example/drawlinebridge"}
+		{"drawlinebridge",  "https://fanpage.example/drawlinebridge"},
+		{"drawlinebend",    "https://fanpage.example/drawlinebend"}
 	};
 
 	void Awake()
@@ -489,7 +490,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		{
 			OnClickReloadLevel();
 		}
-		else if(closeMessage == "BackScene" || level.num == package.levelTables.levels.Length - 1)
+		else if(closeMessage == "BackScene" || closeMessage != "MoreSeries" && level.num == package.levelTables.levels.Length - 1)
 		{
 			Scene.Back();
 			

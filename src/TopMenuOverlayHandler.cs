@@ -55,7 +55,7 @@ public class TopMenuOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
         {
             store.SetActive(false);
         }
-        else if (newTitle.Contains("Packages"))
+        else if (newTitle != null && newTitle.Contains("Packages"))
         {
 			// A title like "Branch\nPackages" has the mode on its first line, which is then
 			// coloured. Plain "Packages" keeps its text.

@@ -207,6 +207,12 @@ public class BoardTests : IDisposable
 		Assert.Equal("128circle_2piece", mill.listSprite[0].spriteName);
 
 		Solve(level);
+
+		// Two branch cells bring two dummy holes, and the board is complete all the same.
+		Level two = Shipped("branch_1", l => l.flows.SelectMany(f => new[] { f[0], f[f.Length - 1] }).GroupBy(c => c).Count(g => g.Count() > 1) == 2);
+		cleared.Clear();
+		ctrl.LoadLevel(two);
+		Solve(two);
 	}
 
 	[Fact]

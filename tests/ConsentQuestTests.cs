@@ -206,5 +206,15 @@ public class ConsentQuestTests : IDisposable
         Assert.Equal(STATE.REWARDED, a.State);
         Assert.Equal(hints + 2, Wallet.GetItemCount("Hint"));
         Assert.Equal(4, banners.Count);
+
+        // A quest taken out and enabled again is tracked and heard again.
+        TestQuest c = Add("c");
+        QuestManager.Unregister(c);
+        Assert.False(c.tracking);
+        c.gameObject.SetActive(false);
+        c.gameObject.SetActive(true);
+        Assert.True(c.tracking);
+        c.State = STATE.ACHIEVED;
+        Assert.Equal("c shown", banners[banners.Count - 1]);
     }
 }

@@ -207,5 +207,13 @@ public class PackageTests : IDisposable
         Assert.Equal(1, again.GetItemCount("adfree"));
         Assert.Equal(25, again.balance);
         Assert.True(again.hasNonConsumable);
+
+        // A wallet read from the cloud alone is loaded, and saves.
+        again.SaveToPlaytomic();
+        var cloud = new WalletInstance(Context.UncleBill);
+        cloud.LoadFromPlaytomic();
+        Assert.True(cloud.loaded);
+        Assert.Equal(7, cloud.GetItemCount("Hint"));
+        Assert.True(cloud.Save());
     }
 }

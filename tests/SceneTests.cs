@@ -84,6 +84,9 @@ public class SceneTests : HostTest
 		Assert.Contains("coverOrClearCount: 28", Host.Do("drag 1,4 2,4 2,1 3,1 3,2"));
 		Assert.Contains("coverOrClearCount: 24", Host.Do("drag 1,1 2,1"));
 		Assert.Contains("coverOrClearCount: 28", Host.Do("tap OnClickUndo"));
+		// A tap on the line's hole takes the line away, and undo brings it back.
+		Assert.Contains("coverOrClearCount: 0", Host.Do("drag 1,4"));
+		Assert.Contains("coverOrClearCount: 28", Host.Do("tap OnClickUndo"));
 
 		string screen = Host.Do("tap OnBtnUseHint btnHint/Wrap");
 		Assert.Equal(2, Wallet.GetItemCount("Hint"));
@@ -153,8 +156,30 @@ public class SceneTests : HostTest
 	}
 
 	[Fact]
+	public void MoreSeriesAfterTheBonusPackagesLastLevelOpensThatSeriesFunnyPackage()
+	{
+		Wallet.Gain("premium_packages1_new", 1);
+		DataContainer.Data.options.record.isOpenHiddenMode = true;
+		Level last = PackageHelper.GetPackageByName("bonus_1").levelTables.levels.Last();
+		last.record.locked = false;
+		last.SaveContext();
+		Host.Do("tap OnClick_turns playAllModes0");
+		Host.Do("tap OnClick_Self Bonus");
+		Host.Do("tap OnClickLevel 30");
+		Host.Do("tap OnClickClose");
+		Assert.Contains("moveStoreText: More Branchs", Solve(last));
+
+		Host.Do("tap OnClickMoreSeries");
+		Assert.Equal("LevelScene", Scene.CurrentSceneName());
+		Assert.Equal("funny_branch", DataContainer.Data.currentPackage.name);
+	}
+
+	[Fact]
 	public void TheBackKeyOpensTheExitPopupOnTheIntroAndGoesBackElsewhere()
 	{
+		Vector3 Menu() => Scene.CurrentScene().GetComponent<IntroSceneHandler>().menuMain.transform.localPosition;
+		Host.Do("wait 1");
+		Vector3 rest = Menu();
 		Host.Do("back");
 		Assert.Equal("ExitPopup", Scene.Popups.Single().name);
 		Host.Do("tap OnClickCancel");
@@ -166,5 +191,8 @@ public class SceneTests : HostTest
 		Assert.Equal("PackageScene", Scene.CurrentSceneName());
 		Host.Do("back");
 		Assert.Equal("IntroScene", Scene.CurrentSceneName());
+		// The main menu comes back to where it rests.
+		Host.Do("wait 1");
+		Assert.Equal(rest, Menu());
 	}
 }

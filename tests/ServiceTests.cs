@@ -97,6 +97,17 @@ public class ServiceTests : IDisposable
         messages.Clear();
         FacebookSync.SyncPackageLevelClearInfo(Free1, (message, package) => messages.Add(message));
         Assert.Equal(new[] { SYNC_MESSAGE.SUCCESS_NOTCHANGED }, messages);
+
+        // Records saved before the package had its later levels, and without the other time limits.
+        Playtomic.Leaderboards.Save(new Playtomic.PlayerScore { playerid = FB.UserId, table = "drawlineclassic_free_1", fields = { { "moveCount", "4," } } }, null);
+        string trial = DataContainer<Root>.Data.packageTables.trialPackages[0].name + ":" + TimeAttacks[0].time + "=9,/";
+        Playtomic.Leaderboards.Save(new Playtomic.PlayerScore { playerid = FB.UserId, table = "drawlineclassic_timeattack", fields = { { "clearCount", trial } } }, null);
+        messages.Clear();
+        FacebookSync.SyncPackageLevelClearInfo(Free1, (message, package) => messages.Add(message));
+        FacebookSync.SyncAllTrialPackageClearInfo(ok => trials = ok);
+        Assert.Equal(new[] { SYNC_MESSAGE.SUCCESS_CHANGED }, messages);
+        Assert.Equal(new[] { 4, 9 }, levels.Take(2).Select(l => l.record.best));
+        Assert.Equal(new[] { 9, 7, -1 }, TimeAttacks.Select(t => t.record.count));
     }
 
     [Fact]

@@ -329,6 +329,7 @@ namespace PriveLio {
 			int newBalance	= PlaytomicCloud.IntForKey("wallet_balance");
 
 			ArrayList newInventory = PlaytomicCloud.ObjectForKey("wallet_inventory") as ArrayList;
+			this._loaded = true;
 			this.loadInternal(newBalance, newInventory);
 		}
 
@@ -557,13 +558,13 @@ namespace PriveLio {
 		}
 
 		/// <summary>
-		/// Counts only non-consumable items with a positive count, so an infinite item stored as
-		/// Int32.MaxValue counts.
+		/// Counts only non-consumable items with a positive count or an infinite one, whether
+		/// stored as Int32.MaxValue or as a negative count.
 		/// </summary>
 		public bool hasNonConsumable {
 			get {
 				foreach(InventoryItem item in _items) {
-					if(item.consumable == false && item.count > 0) {
+					if(item.consumable == false && (item.count > 0 || item.IsInfinite)) {
 						return true;
 					}
 				}

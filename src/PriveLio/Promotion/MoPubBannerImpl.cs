@@ -22,8 +22,8 @@ namespace PriveLio.Promotion {
 		private string networkAdapterName = null;
 
 		/// <summary>
-		/// Handlers ignore their adUnitId argument, so every instance reacts to every banner event
-		/// raised by MoPubManager.
+		/// Every instance hears every banner event raised by MoPubManager; each handler takes only
+		/// those of its own unit.
 		/// </summary>
 		public MoPubBannerImpl(string unitId) {
 			this.unitId	= unitId;
@@ -116,6 +116,7 @@ namespace PriveLio.Promotion {
 		{
 			Debugger.Log("MoPubBannerImpl] Hide()");
 			MoPubAndroid.ShowBanner (unitId, false);
+			status = Status.Loaded;
 		}
 
 		public override void Destroy ()
@@ -128,11 +129,14 @@ namespace PriveLio.Promotion {
 		}
 
 		private void OnAdLoadedEvent(string adUnitId, float height) {
+			if(adUnitId != unitId) return;
+			this.status = Status.Loaded;
 			Platform.SafeCallback(this.admanagerCallback.OnAdLoad, true);
 			Debug.Log("MoPubBannerImpl] OnAdLoadedEvent");
 		}
 
 		private void OnAdFailedEvent(string adUnitId, string error) {
+			if(adUnitId != unitId) return;
 			Platform.SafeCallback(this.admanagerCallback.OnAdLoad, false);
 			// Returning to Init lets the next Load or Reload retry.
 			this.status = Status.Init;
@@ -140,6 +144,7 @@ namespace PriveLio.Promotion {
 		}
 
 		private void OnAdClickedEvent(string adUnitId) {
+			if(adUnitId != unitId) return;
 			Debugger.Log ("MoPubBannerImpl] OnAdClickedEvent - AdapterClassName : " + this.networkAdapterName);
 			// Clicks are logged as successful impressions with a delay of 0.
 			DWATTHelper.logEvent ("impression_v3", "success", "banner", this.networkAdapterName, AdManager.AdType.BANNER, 0f);

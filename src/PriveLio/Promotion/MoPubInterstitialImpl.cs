@@ -123,6 +123,7 @@ namespace PriveLio.Promotion {
 		}
 
 		private void OnInterstitialLoadedEvent(string adUnitId) {
+			if(adUnitId != interstitialKey) return;
 
 			status = Interstitial.Status.Loaded;
 			// Cleared per loaded ad so dismissal reports only this ad's click.
@@ -136,6 +137,7 @@ namespace PriveLio.Promotion {
 		/// callback, so the stored OnAdLoad is reused.
 		/// </summary>
 		private void OnInterstitialFailedEvent(string adUnitId, string errorCode) {
+			if(adUnitId != interstitialKey) return;
 			this.status = Interstitial.Status.Init;
 			this.Destroy();
 			
@@ -150,6 +152,7 @@ namespace PriveLio.Promotion {
 		}
 
 		private void OnInterstitialDismissedEvent(string adUnitId) {
+			if(adUnitId != interstitialKey) return;
 			Debug.Log("MoPubInterstitialImpl] OnInterstitialDismissedEvent");
 			// Work that touches Unity APIs runs on the main thread.
 			TaskManager.ExecuteOnMainThread(delegate() {
@@ -179,6 +182,7 @@ namespace PriveLio.Promotion {
 		}
 
 		private void OnInterstitialShownEvent(string adUnitId) {
+			if(adUnitId != interstitialKey) return;
 			Debug.Log("MoPubInterstitialImpl] OnInterstitialShownEvent");
 			TaskManager.ExecuteOnMainThread(delegate() {
 				// Seconds from Show to display, e.g. Show at 100.0 and shown at 101.5 logs 1.5.
@@ -192,6 +196,7 @@ namespace PriveLio.Promotion {
 		}
 
 		private void OnInterstitialClickedEvent(string adUnitId) {
+			if(adUnitId != interstitialKey) return;
 			Debug.Log("MoPubInterstitialImpl] OnInterstitialClickedEvent");
 			didClicked = true;
 		}

@@ -310,19 +310,19 @@ namespace PriveLio.Promotion {
 		IEnumerator CoCheckVideoAdAvailablity(Action<bool> callback) {
 			// Polls once a second for up to 60 seconds of real time, so pausing the game does not
 			// stretch the timeout.
-			yield return new WaitForSeconds(0.1f);
+			yield return new WaitForSecondsRealtime(0.1f);
 			var ad = VideoAd;
 			const float timeout = 60.0f;
 			float startTime = Time.realtimeSinceStartup;
 			while(!ad.IsAvailable() && Time.realtimeSinceStartup - startTime <= timeout)
-				yield return new WaitForSeconds(1f);
+				yield return new WaitForSecondsRealtime(1f);
 
 			if (ad.IsAvailable()) {
 				ChangeStatus(Status.Loaded);
 				loadSuccessCnt += 1;
 				callback.SafeCallback(true);
 			} else if (Time.realtimeSinceStartup - startTime > timeout) {
-				ChangeStatus(Status.Init);
+				ChangeStatus(Status.LoadFailed);
 				loadFailCnt += 1;
 				callback.SafeCallback(false);
 			} else {

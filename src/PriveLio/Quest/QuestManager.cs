@@ -107,12 +107,14 @@ namespace PriveLio.Quest
 			
 			quest.OnChangeState -= OnChangeState;
 			
-			// Unregister detaches and stops tracking but leaves the quest in the list, so the
-			// counts and ID lookup still include it.
+			// Unregister detaches, stops tracking and takes the quest out of the list, so a later
+			// Register attaches it again.
 			if( quest.State == STATE.INPROGRESS )
 			{
 				quest.EndTracking();
 			}
+
+			quests.Remove( quest );
 		}
 
 		public void ResetQuest()
