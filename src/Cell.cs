@@ -407,7 +407,7 @@ public class Cell : MonoBehaviour
         
         if (bendSprites != null && bendSprites.Length > 0)
         {
-            if ((int)dir == 0)
+            if (dir == eDirection.LEFT)
             {
                 InvalidateBend(path, color, show, eBendDirection.LEFT_DOWN, eDirection.LEFT, eDirection.DOWN);
                 InvalidateBend(path, color, show, eBendDirection.LEFT_UP, eDirection.LEFT, eDirection.UP);
