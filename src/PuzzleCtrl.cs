@@ -942,8 +942,6 @@ public class PuzzleCtrl : MonoBehaviour
         if (PuzzleInfo.IsFlowLink)
             return;
 
-        List<FlowHole> listFlowHole = listHole;
-
         int dummyCount = 0;
         for (int index = 0; index < listCell.Count; index++)
         {
@@ -956,10 +954,9 @@ public class PuzzleCtrl : MonoBehaviour
             FlowHole flowHole = obj.GetComponent<FlowHole>();
             flowHole.Init();
 
-            // listFlowHole is the same list as listHole, so dummy holes are appended to listHole
-            // after all the real pairs. Code that walks listHole, such as CalcPipeRatePercent and
-            // the hole animation loop, also sees them.
-            listFlowHole.Add(flowHole);
+            // Dummy holes are appended to listHole after all the real pairs. Code that walks
+            // listHole, such as CalcPipeRatePercent and the hole animation loop, also sees them.
+            listHole.Add(flowHole);
 
             flowHole.transform.parent = parentItems.transform;
             int flowIndex = Data.Const.FlowColors.Length - 1;
