@@ -191,10 +191,10 @@ public class PuzzleCtrl : MonoBehaviour
     public Cell GetCell(Vector3 localPosition)
     {
         Cell cell = null;
-        Vector3 localScale = transform.lossyScale;
-        localPosition.x = localPosition.x / localScale.x;
-        localPosition.y = localPosition.y / localScale.y;
-        localPosition.z = localPosition.z / localScale.z;
+        Vector3 lossyScale = transform.lossyScale;
+        localPosition.x = localPosition.x / lossyScale.x;
+        localPosition.y = localPosition.y / lossyScale.y;
+        localPosition.z = localPosition.z / lossyScale.z;
 
         Point point = Coordinate.WorldToPuzzle( localPosition );
         if (Coordinate.Contains(point))
@@ -263,7 +263,7 @@ public class PuzzleCtrl : MonoBehaviour
         // along the dominant axis of the offset from the current end, and ties go to vertical.
         for (int i = 0; i < 10; i++)
         {
-            Cell prevCell = cell;
+            Cell nextCell = cell;
 
             if (cell == currentCell)
             {
@@ -281,26 +281,26 @@ public class PuzzleCtrl : MonoBehaviour
             {
                 if (delta.y > 0 && Mathf.Abs(delta.x) <= delta.y)
                 {
-                    prevCell = GetCell(currentCell.x, currentCell.y + 1);
+                    nextCell = GetCell(currentCell.x, currentCell.y + 1);
                 }
                 else if (delta.y < 0 && Mathf.Abs(delta.x) <= -delta.y)
                 {
-                    prevCell = GetCell(currentCell.x, currentCell.y - 1);
+                    nextCell = GetCell(currentCell.x, currentCell.y - 1);
                 }
                 else if (delta.x > 0 && Mathf.Abs(delta.y) <= delta.x)
                 {
-                    prevCell = GetCell(currentCell.x + 1, currentCell.y);
+                    nextCell = GetCell(currentCell.x + 1, currentCell.y);
                 }
                 else
                 {
-                    prevCell = GetCell(currentCell.x - 1, currentCell.y);
+                    nextCell = GetCell(currentCell.x - 1, currentCell.y);
                 }
             }
 
-            if (null == prevCell)
+            if (null == nextCell)
                 break;
 
-            if (!ProcessMouseDrag(prevCell))
+            if (!ProcessMouseDrag(nextCell))
                 break;
         }
     }
