@@ -534,17 +534,17 @@ public class PuzzleCtrl : MonoBehaviour
         // isUndo set so that replay adds no new snapshots.
         if (!isUndo)
         {
-            PuzzleData.Path temp = new PuzzleData.Path();
-            temp.AddRange(startCell.flowHole.path);
-            if (null != temp)
+            PuzzleData.Path snapshot = new PuzzleData.Path();
+            snapshot.AddRange(startCell.flowHole.path);
+            if (null != snapshot)
             {
-                flowTracks.Add(temp);
+                flowTracks.Add(snapshot);
             }
         }
 
-        foreach (Cell temp in startCell.flowHole.path)
+        foreach (Cell pathCell in startCell.flowHole.path)
         {
-            temp.startHole = startCell.flowHole;
+            pathCell.startHole = startCell.flowHole;
         }
 
         startCell.flowHole.path.InvalidateBackground(true, 0);
@@ -560,21 +560,21 @@ public class PuzzleCtrl : MonoBehaviour
                     int currIndex = 0;
                     // This picks a confirm clip from the number of connected flows minus one. With
                     // fewer than 14 it cycles through 8 clips, otherwise 7, and odd cycles run
-                    // backward. For example, with 7 clips and temp=9, addIndex=1 gives currIndex =
-                    // 7-2-2 = 3. The result is clamped to 0..length-1.
-                    int temp = CalcFlowCount() - 1;
+                    // backward. For example, with 7 clips and connectedIndex=9, addIndex=1 gives
+                    // currIndex = 7-2-2 = 3. The result is clamped to 0..length-1.
+                    int connectedIndex = CalcFlowCount() - 1;
                     // The clip count chosen here is kept in the field and also sets the modulus
                     // for link-mode start sounds in ProcessMouseDown.
-                    clipConfirmsLength = (temp < 14) ? 8 : 7;
+                    clipConfirmsLength = (connectedIndex < 14) ? 8 : 7;
 
-                    addIndex = temp / clipConfirmsLength;
+                    addIndex = connectedIndex / clipConfirmsLength;
                     if ((addIndex % 2) == 0)
                     {
-                        currIndex = temp % clipConfirmsLength;
+                        currIndex = connectedIndex % clipConfirmsLength;
                     }
                     else
                     {
-                        currIndex = clipConfirmsLength - 2 - (temp % clipConfirmsLength);
+                        currIndex = clipConfirmsLength - 2 - (connectedIndex % clipConfirmsLength);
                     }
 
                     if(currIndex > clipConfirmsLength - 1)
@@ -1386,10 +1386,10 @@ public class PuzzleCtrl : MonoBehaviour
             // This relies on listHole holding the two endpoint holes of flow i at 2*i and 2*i+1.
             // GenerateHole keeps that order only while every flow endpoint maps to a cell. Dummy
             // holes are appended after them, so they never shift these indices.
-            Cell a = listHole[index * 2].cell;
-            Cell b = listHole[index * 2 + 1].cell;
+            Cell firstCell = listHole[index * 2].cell;
+            Cell secondCell = listHole[index * 2 + 1].cell;
 
-            if (a.IsConnected(b))
+            if (firstCell.IsConnected(secondCell))
                 ++result;
         }
 
