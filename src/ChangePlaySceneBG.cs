@@ -49,8 +49,7 @@ public class ChangePlaySceneBG : MonoBehaviour
                 // to the defaults together.
                 if (PlayerPrefs.HasKey("PlayBGColor") && PlayerPrefs.HasKey("PlayBoardBGColor"))
                 {
-                    Color bg_color = PlayerPrefs.GetString("PlayBGColor").StringToColor();
-                    this.bg.color = bg_color;
+                    this.bg.color = PlayerPrefs.GetString("PlayBGColor").StringToColor();
                 }
                 else
                     this.bg.color = this.bgColor;
@@ -58,8 +57,7 @@ public class ChangePlaySceneBG : MonoBehaviour
             case ZONE.CELL:
                 if (PlayerPrefs.HasKey("PlayBGColor") && PlayerPrefs.HasKey("PlayBoardBGColor"))
                 {
-                    Color cell_color = PlayerPrefs.GetString("PlayBoardBGColor").StringToColor();
-                    this.bg.color = cell_color;
+                    this.bg.color = PlayerPrefs.GetString("PlayBoardBGColor").StringToColor();
                 }
                 else
                     this.bg.color = this.cellColor;

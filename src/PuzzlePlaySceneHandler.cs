@@ -87,8 +87,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 			BottomMenuSetPosition(false);
 		}
 
-		string copyrightText = "©";
-		copyright.text = copyrightText + " 2013 PriveLio";
+		copyright.text = "©" + " 2013 PriveLio";
 	}
 
 	public void OnLeaveScene()
