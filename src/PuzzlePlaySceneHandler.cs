@@ -234,7 +234,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		SetUIPrevAndNextButton();
 
 		// Levels are grouped 30 to a page, e.g. level 65 is on page 2.
-		int page = level.num/30;
+		int page = level.num/LevelSceneHandler.group;
 		if(package.record.page != page)
 		{
 			package.record.page= page;
@@ -679,7 +679,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		
 		// A review prompt needs 3 stars on level 60 or later, no review written, and no other
 		// popup open.
-		if(isWriteReview || starCount < 3 || level.num < 59 || isOpenedPopup)
+		if(isWriteReview || starCount < Const.MAX_STAR_COUNT || level.num < 59 || isOpenedPopup)
 		{
 			CloseCallback(closeMessage);
 			return;
@@ -865,7 +865,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	{
 		// Page titles pair with the 30-level pages; for the last level of a 60-level package (num
 		// 59) this reads pages[1].
-		string sideTitle = package.levelTables.pages[(level.num + 1)/30 - 1].title;
+		string sideTitle = package.levelTables.pages[(level.num + 1)/LevelSceneHandler.group - 1].title;
 		string title = sideTitle.ToLower();
 
 		List<Package> packages = PackageHelper.GetPackagesByGroupID("funny_packages");
