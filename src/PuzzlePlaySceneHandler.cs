@@ -205,7 +205,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	/// The level argument is unused; the load is deferred by Invoke and picks up
 	/// DataContainer.Data.currentLevel.
 	/// </summary>
-	public void LoadLevel(Level levelNum, float time = 0.0f)
+	public void LoadLevel(Level level, float time = 0.0f)
 	{
 		Invoke("LoadLevel", time);
 	}
