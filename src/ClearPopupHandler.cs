@@ -286,10 +286,10 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
         btnNextLevelFG.dimensions = btnNextLevelBG.dimensions;
 
         // Colliders are resized after the sprites so the touch area follows the new button width.
-        Vector2 size = (Vector2)btnPlayAgainBG.renderer.bounds.size;
+        Vector2 size = btnPlayAgainBG.renderer.bounds.size;
         btnPlayAgain.GetComponent<BoxCollider>().size = new Vector3(size.x, size.y, 1);
 
-        size = (Vector2)btnNextLevelBG.renderer.bounds.size;
+        size = btnNextLevelBG.renderer.bounds.size;
         btnNextLevel.GetComponent<BoxCollider>().size = new Vector3(size.x, size.y, 1);
 
         btnPlayAgain.GetComponent<tk2dUIItem>().UpdateDefaultColliderSize();
@@ -387,7 +387,7 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
     
     private void PlayStarParticle(TweenEvent data)
     {
-        GameObject star = ((object[])data.parms)[0] as GameObject;
+        GameObject star = data.parms[0] as GameObject;
         star.renderer.enabled = true;
         star.transform.Find("particle").GetComponent<ParticleSystem>().Play();
     }
