@@ -113,7 +113,7 @@ public class LevelSceneHandler : MonoBehaviour, IScrollPage, IScrollLevel, IHand
 		}
 
 		// Page count rounds up: 61 levels make 2 full pages plus 1, so 3 pages.
-		pageCount = (int)(currentPackage.levelTables.levels.Length / group);
+		pageCount = currentPackage.levelTables.levels.Length / group;
 
 		if(currentPackage.levelTables.levels.Length % group > 0)
 			pageCount++;
