@@ -150,7 +150,7 @@ public class LevelSceneHandler : MonoBehaviour, IScrollPage, IScrollLevel, IHand
 	{
 		int currentCount = 0;
 		// Each level can give up to 3 stars, so the total is count times 3.
-		int totalCount = currentPackage.count * 3;
+		int totalCount = currentPackage.count * Data.Const.MAX_STAR_COUNT;
 		foreach (Level level in currentPackage.levelTables.levels)
 		{
 			// Stops at the first locked level past the first; later levels add no stars even if
