@@ -34,9 +34,8 @@ public class PackageAlertPopupHandler : MonoBehaviour ,IHandlerBase ,IPopupWnd {
 		Dictionary<string, object> param = (Dictionary<string, object>)_param;
 		string package = param["package"].ToString();
 
-		// Type 0, the value of PACKAGE_ALERT_TYPE.LOCK, shows the locked text; any other value
-		// shows the unlocked text.
-		if((int)param["type"] == 0) {
+		// PACKAGE_ALERT_TYPE.LOCK shows the locked text; any other value shows the unlocked text.
+		if((int)param["type"] == (int)PACKAGE_ALERT_TYPE.LOCK) {
 			icon.spriteName = "icon_package_lock";
 			title.text = "Level locked";
 			message.text = "Beat " + package + " to play this pack.";
