@@ -59,13 +59,13 @@ public class TopMenuOverlayHandler : MonoBehaviour, IHandlerBase, IUIOverlay
         {
 			// A title like "Branch\nPackages" has the mode on its first line, which is then
 			// coloured. Plain "Packages" keeps its text.
-			string[] arr = newTitle.Split('\n');
+			string[] lines = newTitle.Split('\n');
 			
-			string str = arr[0];
+			string modeName = lines[0];
 			
 			if(newTitle != "Packages")
 			{
-				title.text = string.Format("<color={0}>{1}</color>\nPackages",GetColorByMode(str), str);
+				title.text = string.Format("<color={0}>{1}</color>\nPackages",GetColorByMode(modeName), modeName);
 			}
 			
 		}
