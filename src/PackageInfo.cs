@@ -38,8 +38,8 @@ public class PackageInfo
     /// <summary>
     /// These are read live from the record, unlike the values copied in the constructor.
     /// </summary>
-    public int   PerfectCount      { get { return (int)this.package.record.countPerfect; } }
-    public int   ClearCount        { get { return (int)this.package.record.scoreCurrent; } }
+    public int   PerfectCount      { get { return this.package.record.countPerfect; } }
+    public int   ClearCount        { get { return this.package.record.scoreCurrent; } }
     /// <summary>
     /// A LevelCount of zero gives NaN or Infinity rather than an exception; 12 of 40 levels gives
     /// 0.3.
