@@ -62,7 +62,7 @@ public class SubPackagePopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd {
 
         // A first package named with "old" marks a legacy bundle, which shows the notice instead
         // of the buy button.
-        if (packages[0].name.ToString().Contains("old"))
+        if (packages[0].name.Contains("old"))
         {
             itemName.text = "Original Premium";
             itemName.transform.localPosition = new Vector3(0F, 4.2F, -5F);
