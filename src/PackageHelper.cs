@@ -81,11 +81,11 @@ public static class PackageHelper
                     groupID += "_new";
                 groupName   = package.display.Replace("Unlock ", string.Empty);
 
-                int condition = categories.IndexOf(groupID.Split('_')[0]);
-                if (condition != -1)
+                int categoryIndex = categories.IndexOf(groupID.Split('_')[0]);
+                if (categoryIndex != -1)
                 {
                     isHiddenMode        = true;
-                    currentPuzzleMode   = ConvertToPuzzleMode(categories[condition]);
+                    currentPuzzleMode   = ConvertToPuzzleMode(categories[categoryIndex]);
                 }
                 else
                 {
