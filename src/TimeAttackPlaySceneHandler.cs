@@ -205,9 +205,9 @@ public class TimeAttackPlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScen
         Data.Package package = DataContainer<Data.Root>.Data.currentTimeAttackPacakge;
         Data.Level oldLevel = DataContainer<Data.Root>.Data.currentTimeAttackLevel;
         
-        int num = package.levelTables.levels.Length;
+        int levelCount = package.levelTables.levels.Length;
         // An empty level table leaves the current level in place.
-        if(num == 0)
+        if(levelCount == 0)
         {
             return;
         }
@@ -218,10 +218,10 @@ public class TimeAttackPlaySceneHandler : MonoBehaviour, IHandlerBase, IGameScen
         // allowed, otherwise the loop would never end.
         while (true)
         {
-            int rnd = Random.Range(0, num);
+            int rnd = Random.Range(0, levelCount);
             newLevel = package.levelTables.levels[rnd];
             
-            if(oldLevel != null && newLevel == oldLevel && num > 1)
+            if(oldLevel != null && newLevel == oldLevel && levelCount > 1)
             {
                 continue;
             }
