@@ -1,6 +1,5 @@
 using UnityEngine;
 using PriveLio;
-using static PriveLio.Context;
 using PriveLio.Store;
 
 public class GiftPopupHandler : MonoBehaviour ,IHandlerBase ,IPopupWnd {
