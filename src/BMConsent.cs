@@ -44,10 +44,9 @@ public class BMConsent : MonoBehaviour
 
 					if( _settingInstance == null )
 					{
-                        string companyName = System.Convert.ToString(Application.companyName);
 						// The settings asset is loaded by the app's company name, so a Resources
 						// asset with exactly that name must exist.
-						_settingInstance = Instantiate( Resources.Load<BMConsentSetting>(companyName) );
+						_settingInstance = Instantiate( Resources.Load<BMConsentSetting>(Application.companyName) );
 						
 						Debugger.Assert( _settingInstance.DidFillEverything(), "BMConsent : Fill everything!" );
 					}
