@@ -84,7 +84,7 @@ public static class Scene
 
 	static GameObject Load(string name)
 	{
-		GameObject root = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
+		GameObject root = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(name));
 		root.name = name;
 		return root;
 	}

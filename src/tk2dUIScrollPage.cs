@@ -132,7 +132,7 @@ public class tk2dUIScrollPage : MonoBehaviour
 			slots = new List<GameObject>();
 			for (int i = 0; i < levelsPerPage; i++)
 			{
-				GameObject slot = (GameObject)Instantiate(levelMold);
+				GameObject slot = Instantiate(levelMold);
 				slot.name = "Level" + (index * levelsPerPage + i + 1);
 				slot.transform.parent = page.transform;
 				slots.Add(slot);
