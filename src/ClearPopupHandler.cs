@@ -97,10 +97,10 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 
         // Every 30th level of a bonus package closes a page; level num 29 is the 30th and uses
         // page index 0.
-        if (curPackage.name.Contains("bonus") && (curLevel.num + 1) % 30 == 0)
+        if (curPackage.name.Contains("bonus") && (curLevel.num + 1) % LevelSceneHandler.group == 0)
         {
             // Only pages titled Classic, Branch or Jump get the store button.
-            string pageTitle = curPackage.levelTables.pages[(curLevel.num + 1) / 30 - 1].title;
+            string pageTitle = curPackage.levelTables.pages[(curLevel.num + 1) / LevelSceneHandler.group - 1].title;
             return pageTitle.Contains("Classic") || pageTitle.Contains("Branch") || pageTitle.Contains("Jump");
         }
         return false;
@@ -238,7 +238,7 @@ public class ClearPopupHandler : MonoBehaviour, IHandlerBase, IPopupWnd
 
         if (isBonusPopup)
         {
-            string pageTitle = curPackage.levelTables.pages[(curLevel.num + 1) / 30 - 1].title;
+            string pageTitle = curPackage.levelTables.pages[(curLevel.num + 1) / LevelSceneHandler.group - 1].title;
             moveStore.SetActive(true);
             moveStoreText.text = "More " + pageTitle + "s";
             btn.transform.localPosition = new Vector3(0f, -5.8f, -1f);
